@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace DraviTix
+{
+    public partial class MileagePage : ContentPage
+    {
+    }
+}

@@ -1,0 +1,31 @@
+namespace DraviTix
+{
+	using System.Net.WebSockets;
+	using Common.BaseClass;
+	using Common.Controler;
+	using Common.CustomView;
+	using Common.DataBase;
+	using Common.Model;
+	using Common_QuickStd.Control;
+	using Essentials;
+	using Newtonsoft.Json;
+	using QuickStd.BaseClass;
+	using Rg.Plugins.Popup.Extensions;
+	using Xamarin.Essentials;
+	using Xamarin.Forms;
+	using Xamarin.Forms.Xaml;
+	// 업무 프로필 설정
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class ProfileSetting : ContentPage
+	{
+		#region [[ 초기화 ]]
+		// 생성자
+		public ProfileSetting()
+		{
+			// Builds the layout declared in ProfileSetting.xaml; the XamlCompilation attribute
+			// makes it compiled at build time.
+			InitializeComponent();
+		}
+		#endregion
+	}
+}
