@@ -1,42 +1,24 @@
-using DraviTix.Extension;
-using DraviTix.Page;
-using DraviTix.Page.Pop;
-using DraviTix.Service;
-using DraviTix.SubPages;
-using DraviTix.SubPages.Authentification;
-using QuickStd.Base.Custom.Connect;
-using QuickStd.Base.Struct;
-using QuickStd.Base.ViewModel;
-using QuickStd.Extensions;
-using QuickStd.Helper;
-using QuickStd.Services;
-using QuickStd.Utils;
 using System;
 
-using QuickStd.Base.Custom.Component;
 using Xamarin.CommunityToolkit.Converters;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using QuickStd.Base.MarkupExtension.Color;
-using QuickWash.Pages.Pop;
-using QuickStd.Base.MarkupExtension.Size;
-using QuickStd.Base.MarkupExtension.Thick;
 using Plugin.CloudFirestore;
-using DraviTix.Assemble;
-using QuickStd.Service.Assemble.Consts;
 
 namespace DraviTix
 {
     // Learn more about making custom code visible in the Xamarin.Forms previewer
     // by visiting https://aka.ms/xamarinforms-previewer
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AppShell : Shell
     {
-        private ViewModel.AppViewModel VM;
+        public ViewModel.AppViewModel VM;
         private TapGestureRecognizer tgrUserSection;
 
-        private void InitializeComponent()
+        /// <summary>
+        /// Builds the flyout (header, mileage row, menu items); AppShell.xaml holds the menu item template.
+        /// </summary>
+        private void InitializeShell()
         {
             VM = new ViewModel.AppViewModel();
             tgrUserSection = new TapGestureRecognizer();
@@ -203,8 +185,6 @@ namespace DraviTix
             flyoutHeader.Children.Add(mileagePanel);
             FlyoutHeader = flyoutHeader;
 
-            MenuItemTemplate = new DataTemplate(LoadMenuItemTemplate);
-
             var homeItem = new FlyoutItem
             {
                 Title = "홈",
@@ -219,7 +199,7 @@ namespace DraviTix
             Items.Add(homeItem);
 
             var orderRegistItem = new MenuItem { Text = "오더 접수", IconImageSource = "pin_1" };
-            orderRegistItem.Clicked += OrderRegist_Clicked;
+            orderRegistItem.Clicked += OrderRegistCommandClick;
             Items.Add(orderRegistItem);
 
             var orderUsedItem = new MenuItem { Text = "주문 관리", IconImageSource = "check" };
@@ -257,113 +237,36 @@ namespace DraviTix
             return (Thickness)((IMarkupExtension)new DraviTix.MarkupExtension.RelativeThick { Thick = new Thickness(left, top, right, bottom) }).ProvideValue(null);
         }
 
-        private void OrderUsed_Clicked(object sender, EventArgs e)
-        {
-            Navigation.PushAsync(new OrderUsed());
-        }
-
-        private void OrderRegist_Clicked(object sender, EventArgs e)
-        {
-            if (VM.LaundryGrp == null)
-            {
-				Navigation.PushAsync(new ServiceRegister
-				{
-					VM = VM
-				});
-			}
-			else
-            {
-				Navigation.PushAsync(new ServiceGroupRegister
-				{
-					VM = VM
-				});
-			}
-		}
-
-        private void MyInfo_Tapped(object sender, EventArgs e)
-        {
-			QuickUI.UI.GeneralAPI.PopPage(new EditMemberInfo(VM));
-		}
-
-        private void NewCust_Clicked(object sender, EventArgs e)
-        {
-			AppViewModel.IsNeedShowPopup = false;
-
-			Navigation.PushAsync(new CustomerManager_NewMd()
-            {
-                VM = VM
-            });
-        }
-
-        private void MyCustomerManager_Clicked(object sender, EventArgs e)
-        {
-            AppViewModel.IsNeedShowPopup = false;
-
-            Navigation.PushAsync(new CustomerManager()
-            {
-                VM = VM
-            });
-        }
-
-        private async void GoWebBrowser_Clicked(object sender, EventArgs e)
-        {
-            try
-            {
-                string url = "";
-
-#if ENTERPRISE
-
-                url = "https://service-site.example/enterprise";
-
-#else
-
-                url = "https://service-site.example";
-
-#endif
-                Uri uri = new Uri(url);
-                await Browser.OpenAsync(uri, BrowserLaunchMode.SystemPreferred);
-
-            }
-            catch (Exception ex)
-            {
-                // Linux 에서 만약 Firefox 가 지원이 안되면 나옴!
-                Console.WriteLine(ex);
-            }
-        }
-
-		private void AppSetting_Clicked(object sender, EventArgs e)
-		{
-			QuickUI.UI.GeneralAPI.PopPage(new Setting(this.VM));
-		}
-
-		private void EditInfo_Tapped(object sender, EventArgs e)
-		{
-            AppViewModel.IsNeedShowPopup = false;
-
-			Navigation.PushAsync(new EditMemberInfo()
-            {
-                VM = VM,
-            });
-        }
-		private void LogoutButton_Clicked(object sender, EventArgs e)
-		{
-			VM.Update_QueryService(UpdateType.LogoutMemberAsync);
-		}
-
         /// <summary>
-        /// 주문 상세화면
+        /// The flyout's last row: links to the terms of use, the privacy policy and the owner
+        /// information.
         /// </summary>
-        /// <param name="sender"></param>
-        /// <param name="e"></param>
-        void Tap_Order_DtlView(object sender, EventArgs e)
+        private object LoadBottomMenuItemTemplate()
         {
-            var order = (UsedServInfo)((Grid)sender).BindingContext;
-            var dtlView = new Orders()
+            var links = new StackLayout
             {
-                VM = VM,
-                Order = order
+                Padding = RelThick(20, 20, 20, 30),
+                Spacing = RelSize(12)
             };
-            Navigation.PushAsync(dtlView);
+            links.Children.Add(FooterLink("이용약관", OpenTerms_Tapped));
+            links.Children.Add(FooterLink("개인정보처리방침", OpenPrivacy_Tapped));
+            links.Children.Add(FooterLink("사업자정보확인", OwnerInfo_Tapped));
+            return links;
+        }
+
+        private static Label FooterLink(string text, EventHandler tapped)
+        {
+            var label = new Label
+            {
+                Text = text,
+                FontSize = RelSize(12),
+                TextColor = Color.FromHex("#B4FFFFFF")
+            };
+            label.SetValue(Label.FontFamilyProperty, Application.Current.Resources["font-regular"]);
+            var tap = new TapGestureRecognizer();
+            tap.Tapped += tapped;
+            label.GestureRecognizers.Add(tap);
+            return label;
         }
     }
 }

@@ -1,5 +1,4 @@
 using DraviTix.Util;
-using DraviTix.Util.Services;
 using System;
 using System.Linq;
 using Xamarin.Forms;
@@ -17,7 +16,7 @@ namespace DraviTix
         /// in-progress order, then opens ExistCustomer or NewCustomer based on the phone-number
         /// lookup.
         /// </summary>
-        private async void OnItemClick(object sender, EventArgs e)
+        private async void Login_Tapped(object sender, EventArgs e)
         {
             if (VM.NoUsage.HasFlag(ENoUsage.NoLogin))
             {

@@ -51,6 +51,7 @@ namespace DraviTix
         public AppShell()
         {
             InitializeComponent();
+            InitializeShell();
 
             // 신규유저 가입 후
             MessagingCenter.Subscribe<NewCustomer, CustTelData>(this, "UserRegisted", OnCustomerRegisted);

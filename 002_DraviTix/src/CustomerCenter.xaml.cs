@@ -2,12 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Common;
-using Common.Client;
-using Common.Tran;
-using Common.Data.Tran;
 
-using Com.Solvitra.Common;
 
 using Microsoft.AspNetCore.SignalR.Client;
 

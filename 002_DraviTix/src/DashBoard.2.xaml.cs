@@ -1,5 +1,4 @@
 using Microsoft.AspNetCore.SignalR.Client;
-using DraviTix.Models;
 using DraviTix.Util;
 using System;
 

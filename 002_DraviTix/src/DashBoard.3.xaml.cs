@@ -3,9 +3,7 @@ using System;
 using Xamarin.Forms;
 
 using Common_QuickStd;
-using Common_QuickStd.Models;
 
-using DraviTix.UIs;
 
 namespace DraviTix
 {

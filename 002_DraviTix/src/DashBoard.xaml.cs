@@ -645,19 +645,5 @@ namespace DraviTix
         {
             await Common.PreventDoubleTapAsync(sender, Navigation.PushAsync(new MileagePage()));
         }
-
-        async private void OpenOrderRegist_Tapped(object sender, EventArgs e)
-        {
-            AppEvent.SendEvent("DashBoard", AppEvent.EEvent.App_OrderReq);
-
-            if (App.IsMember)
-            {
-                await Common.PreventDoubleTapAsync(sender, Navigation.PushAsync(new NewOrderInput()));
-            }
-            else
-            {
-                await Common.PreventDoubleTapAsync(sender, Navigation.PushAsync(new NewOrderInput_DepositRequest()));
-            } 
-        }
     }
 }

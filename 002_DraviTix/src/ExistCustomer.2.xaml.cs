@@ -4,14 +4,12 @@ using DraviTix.MarkupExtension;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static DraviTix.GlobalUtil;
 using System.Linq;
 using Common_QuickStd;
 using System;
 
 namespace DraviTix
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ExistCustomer : ContentPage
     {
         Label lbTitle;
@@ -123,36 +121,6 @@ namespace DraviTix
         static double RelativeSizeValue(double size)
         {
             return (double)((Xamarin.Forms.Xaml.IMarkupExtension)new RelativeSize { Size = size }).ProvideValue(null);
-        }
-
-         /// <summary>
-         /// Handles only the first selected item and returns, so with SelectionMode.Single this
-         /// runs once per selection change; an empty selection (deselect) does nothing.
-         /// </summary>
-         void CustList_SelectionChanged(object sender, SelectionChangedEventArgs e)
-        {
-            foreach(InstallationCustomerStdData item in cvCustList.SelectedItems)
-            {
-                InstallationCategory.cust_cd_holder = item.cust_cd_holder;
-
-                // Records the chosen customer against the current company code before leaving; the
-                // returned data set is not read.
-                StorageDataSet ds = LocalDb.ExecDataSet("UPD_CUST"
-                                                            ,new { cmp_cd = InstallationCategory.cmp_cd_holder, cust_cd = InstallationCategory.cust_cd_holder});
-
-                GoToMainToInstallationPage();
-                return;
-            }
-        }
-        
-        async void UseButton_Clicked(object sender, EventArgs e)
-        {
-            MoveTo(typeof(ShopTypeMain));
-        }
-
-        void NewCustomer_Tapped(System.Object sender, System.EventArgs e)
-        {
-            MoveTo(typeof(ShopRegisterPage));
         }
     }
 }

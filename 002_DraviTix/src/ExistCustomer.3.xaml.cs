@@ -7,8 +7,18 @@ namespace DraviTix
 {
     public partial class ExistCustomer : ContentPage
     {
+        /// <summary>
+        /// Item template of cvCustList; resources are looked up on this page first.
+        /// </summary>
+        object LoadCustomerItemTemplate() => new CustomerTemplate { parentValues = new object[] { this } }.LoadDataTemplate();
+
         private sealed partial class CustomerTemplate
         {
+            /// <summary>
+            /// Elements whose resources FindResource reads before the application's.
+            /// </summary>
+            internal object[] parentValues = new object[0];
+
             internal object LoadDataTemplate()
             {
                 // The image has no column set, so it sits in column 0 beside the caption and is

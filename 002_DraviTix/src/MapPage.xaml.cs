@@ -11,7 +11,6 @@ using Xamarin.Forms.Xaml;
 using DraviTix.Util;
 
 using Plugin.CloudFirestore;
-using DraviTix.Services;
 
 namespace DraviTix
 {

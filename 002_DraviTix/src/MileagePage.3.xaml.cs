@@ -7,7 +7,7 @@ namespace DraviTix
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MileagePage : ContentPage
     {
-        private DataTemplate CreateMileageItemTemplate()
+        private DataTemplate CreateLatestMileageItemTemplate()
         {
             // The factory runs once per realized row, so every view and binding below is built
             // fresh for each item rather than shared between rows.

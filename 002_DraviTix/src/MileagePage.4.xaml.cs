@@ -8,7 +8,7 @@ namespace DraviTix
 {
     public partial class MileagePage : ContentPage
     {
-        private DataTemplate CreateMileageItemTemplate()
+        private DataTemplate CreateAllMileageItemTemplate()
         {
             return new DataTemplate(CreateMileageItemView);
         }

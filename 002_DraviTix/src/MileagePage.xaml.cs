@@ -1,11 +1,12 @@
 using System;
-using DraviTix.Common;
+using System.Linq;
 using DraviTix.Converters;
 using DraviTix.CustomView;
 using DraviTix.ETC;
 using DraviTix.MarkupExtension;
 using Xamarin.CommunityToolkit.Converters;
 using Xamarin.CommunityToolkit.UI.Views;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -18,6 +19,38 @@ namespace DraviTix
     /// </summary>
     public partial class MileagePage : ContentPage
     {
+        Label lbMileage;
+        Label lbCount;
+        CollectionView cvLatestMileage;
+        CollectionView cvAllMileage;
+        ActivityIndicator indicator;
+
+        /// <summary>
+        /// Binds to the shell's view model, whose MileageRequestCommand the request button runs.
+        /// </summary>
+        public MileagePage()
+        {
+            InitializeComponent();
+            BindingContext = AppShell.Instance.VM;
+        }
+
+        /// <summary>
+        /// Shows the balance and loads the mileage history of the last three months: the five
+        /// newest entries in the first tab, all of them in the second.
+        /// </summary>
+        protected override async void OnAppearing()
+        {
+            base.OnAppearing();
+            lbMileage.Text = $"{AppShell.Instance.VM.Mileage:n0}원";
+            indicator.IsVisible = true;
+            var list = await App.RestService.GetCustMileageList(Preferences.Get("cust_code", null),
+                DateTime.Now.AddMonths(-3).ToString("yyyyMMdd"), DateTime.Now.ToString("yyyyMMdd"));
+            cvLatestMileage.ItemsSource = list.Take(5).ToList();
+            cvAllMileage.ItemsSource = list;
+            lbCount.Text = list.Count.ToString();
+            indicator.IsVisible = false;
+        }
+
         /// <summary>
         /// Builds the view tree in code; lbMileage, lbCount, cvLatestMileage, cvAllMileage and
         /// indicator are assigned here for later use by the page.
@@ -114,7 +147,7 @@ namespace DraviTix
             cvLatestMileage = new CollectionView
             {
                 Margin = Thick(0, 10, 0, 0),
-                ItemTemplate = new DataTemplate(new LatestMileageTemplate { root = this }.LoadDataTemplate)
+                ItemTemplate = CreateLatestMileageItemTemplate()
             };
 
             indicator = new ActivityIndicator
@@ -189,7 +222,7 @@ namespace DraviTix
             cvAllMileage = new CollectionView
             {
                 Margin = Thick(0, 11, 0, 0),
-                ItemTemplate = new DataTemplate(new AllMileageTemplate { root = this }.LoadDataTemplate)
+                ItemTemplate = CreateAllMileageItemTemplate()
             };
 
             var historyContent = new StackLayout

@@ -9,6 +9,7 @@ using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using JsonModel = DraviTix.Util.JsonModel;
 
 namespace DraviTix
 {

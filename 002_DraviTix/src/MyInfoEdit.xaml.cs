@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using DraviTix.CustomView;
-using DraviTix.Language;
 using DraviTix.Model;
 using DraviTix.Util;
 

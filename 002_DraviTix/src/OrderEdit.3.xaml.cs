@@ -8,11 +8,9 @@ using Xamarin.Forms.Xaml;
 using DraviTix.ETC;
 using DraviTix.Util;
 using DraviTix.Util.JsonModel;
-using DraviTix.ViewModels;
 
 namespace DraviTix
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class OrderEdit
     {
         /// <summary>
@@ -132,7 +130,7 @@ namespace DraviTix
 
                 // The second value returned by the slide view is ignored. Only the confirm flag
                 // decides whether the order is sent.
-                SlideConfirmView view = new SlideConfirmView(this.VM, isEdit: true);
+                SlideConfirmView view = new SlideConfirmView(this.VM, isOrderEdit: true);
                 (bool ok, bool _) = await view.Show();
                 if (ok)
                 {

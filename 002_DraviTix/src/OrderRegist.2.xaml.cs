@@ -5,7 +5,6 @@ using DraviTix.ViewModel;
 using DraviTix.Model;
 using Newtonsoft.Json;
 using DraviTix.Util;
-using DraviTix.UI;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
@@ -13,9 +12,6 @@ using DraviTix.Util.JsonModel;
 using Newtonsoft.Json.Linq;
 using Plugin.CloudFirestore;
 using System.Security.Cryptography;
-using DraviTix.UI.Container;
-using DraviTix.UI.ModalView;
-using DraviTix.UI.pp;
 using Rg.Plugins.Popup.Services;
 
 namespace DraviTix {

@@ -12,7 +12,6 @@ using SQLite;
 using DraviTix.Util;
 using DraviTix.Util.JsonModel;
 using DraviTix.Model;
-using static DraviTix.ViewModel.ViewModelMain;
 using Common_QuickStd;
 using System.Timers;
 
@@ -556,7 +555,7 @@ namespace DraviTix
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 Aspect = Aspect.Fill,
             };
-            var popup = new PopupAlert(title, share, showActions: false, userTap: false)
+            var popup = new PopupAlert(title, share, isTwoButton: false, isLeftBtnTrue: false)
             {
                 ContentPadding = new Thickness(0),
                 ContentHeight = 350,

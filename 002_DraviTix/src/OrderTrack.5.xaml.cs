@@ -10,47 +10,14 @@ using Xamarin.Forms;
 using Xamarin.Forms.GoogleMaps;
 using Xamarin.Forms.Xaml;
 
-using Common_QuickStd.Enums;
 
 using DraviTix.Util;
 
 
 namespace DraviTix
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class OrderTrack : ContentPage
     {
-        //-------------------------------------------------------------------------------------------------------
-        private void SetAnimationFinding() {
-            animationView.Animation = "indi_Finding.json";
-            animationView.IsPlaying = true;
-            animationView.IsVisible = true;
-        }
-        /// <summary>
-        /// Sets the assigned-driver animation and makes the view visible and playing.
-        /// </summary>
-        private void SetAnimationRunSure() {
-            animationView.Animation = "indi_RunSure.json";
-            animationView.IsPlaying = true;
-            animationView.IsVisible = true;
-        }
-        /// <summary>
-        /// Stops the animation before hiding it so it does not keep running out of sight.
-        /// </summary>
-        private void SetAnimationInvisible() {
-            animationView.IsPlaying = false;
-            animationView.IsVisible = false;
-        }
-        //-------------------------------------------------------------------------------------------------------
-        public ICommand btPhoneCommand { get; }
-        public ICommand btOrderCancelCommand { get; }
-        public ICommand btOrderEditCommand { get; }
-        public ICommand btDivFeeCommand { get; }
-        public ICommand btCloseChangeFeeCommand { get; }
-        public ICommand btUpdateCommand { get; }
-
-
-
         //-------------------------------------------------------------------------------------------------------
         CancellationTokenSource cts;
         
@@ -85,11 +52,13 @@ namespace DraviTix
                 indicator.IsVisible = false;
             }
         }
-                
-        CancellationTokenSource cts_Status;
-        TaskCompletionSource<bool> tcs_Status;
 
-        private void ChangeStatusUI(EOrderStatus status)
+
+        /// <summary>
+        /// The status worker: the dispatcher ChangeStatusUI(EOrderStatus) in OrderTrack.4 runs it
+        /// after the previous update has finished.
+        /// </summary>
+        private void ChangeStatusUI(EOrderStatus status, bool _)
         {
             // The whole update runs on the main thread because it touches views and runs label
             // fades; callers may invoke it from any thread.

@@ -3,8 +3,6 @@ using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using Newtonsoft.Json.Linq;
 using DraviTix.CustomRenderer;
-using DraviTix.Qrcode;
-using DraviTix.ScreenAdaptation;
 using DraviTix.Util;
 using DraviTix.Util.JsonModel;
 using System;

@@ -1,5 +1,4 @@
 using DraviTix.MarkupExtension;
-using DraviTix.Service;
 using Xamarin.CommunityToolkit.Converters;
 using Xamarin.Forms;
 using Xamarin.Forms.Shapes;

@@ -2,7 +2,6 @@ using ClosedXML.Excel;
 using DraviTix.ETC;
 using DraviTix.Util;
 using DraviTix.Util.JsonModel;
-using DraviTix.View;
 using System;
 using System.Linq;
 using Xamarin.Essentials;

@@ -8,8 +8,6 @@ using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
 using Xamarin.CommunityToolkit.UI.Views;
 using System.Linq;
-using static DraviTix.ServerInfo;
-using DraviTix.Api;
 using System.Collections.Generic;
 using DraviTix.CustomRenderer;
 

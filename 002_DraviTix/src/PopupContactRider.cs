@@ -57,7 +57,7 @@ namespace DraviTix
 
 		private async void CloseButton_Clicked (object sender, EventArgs e)
         {
-			await sender.PreventDoubleTapAsync(PopupNavigation.Instance.PopAsync(true));
+			await Common.PreventDoubleTapAsync(sender, PopupNavigation.Instance.PopAsync(true));
 		}
 
 		private void CallButton_Clicked (object sender, EventArgs e)

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using DraviTix.Model;
-using DraviTix.PopupView;
 using DraviTix.Util;
 using DraviTix.Util.JsonModel;
 using Rg.Plugins.Popup.Services;

@@ -1,15 +1,7 @@
 namespace DraviTix
 {
 	using System.Net.WebSockets;
-	using Common.BaseClass;
-	using Common.Controler;
-	using Common.CustomView;
-	using Common.DataBase;
-	using Common.Model;
-	using Common_QuickStd.Control;
-	using Essentials;
 	using Newtonsoft.Json;
-	using QuickStd.BaseClass;
 	using Rg.Plugins.Popup.Extensions;
 	using Xamarin.Essentials;
 	using Xamarin.Forms;

@@ -1,14 +1,11 @@
 using Plugin.CloudFirestore;
 using DraviTix.CustomView;
-using DraviTix.Data;
-using QuickStd.QLog;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.CommunityToolkit.Converters;
 using DraviTix.CustomRenderer;
 using DraviTix.MarkupExtension;
-using DraviTix.CustomEvent;
 
 namespace DraviTix
 {

@@ -5,7 +5,6 @@ using Ext = DraviTix.MarkupExtension;
 
 namespace DraviTix
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SearchPage : ContentPage
     {
         DataTemplate LoadDataTemplate()

@@ -1,21 +1,11 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.CommunityToolkit.Converters;
-using DraviTix.Models;
-using DraviTix.Pages;
-using DraviTix.Services;
-using DraviTix.ViewModels;
 
 namespace DraviTix
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SearchPage : ContentPage
     {
-        public SearchPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the row layout: pin icon, a bold main line and an optional second line, then a
         /// separator.

@@ -1,6 +1,3 @@
-using Common;
-using Common.CustomStd;
-using Common.Network;
 using Plugin.CloudFirestore;
 using DraviTix.CustomRenderer;
 using DraviTix.CustomView;

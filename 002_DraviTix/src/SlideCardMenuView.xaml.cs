@@ -1,11 +1,5 @@
 using DraviTix.Util;
-using DraviTix.Util.ExDevice;
-using DraviTix.Util.Extension;
-using DraviTix.Util.GoogleApi;
-using DraviTix.Util.HttpRequest;
-using DraviTix.Util.Interface;
 using DraviTix.Util.JsonModel;
-using DraviTix.Util.Resource;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;

@@ -2,13 +2,11 @@ using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using System;
 using System.Threading.Tasks;
-using DraviTix.Dto;
 using DraviTix.Util;
 using DraviTix.ViewModel;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static DraviTix.Util.LogLvExtensions;
 using static DraviTix.Util.TextExtensions;
 using System.Linq;
 

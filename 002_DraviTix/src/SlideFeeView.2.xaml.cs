@@ -10,7 +10,6 @@ using Xamarin.Forms.Xaml;
 
 namespace DraviTix
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SlideFeeView : PopupPage
     {
         private Label lbTitle;
@@ -305,6 +304,74 @@ namespace DraviTix
 
             rootGrid.Children.Add(contentStack);
             Content = rootGrid;
+        }
+
+        /// <summary>
+        /// One fee type row (check, name, fee); a tap selects it through FeeType_Tapped, and the
+        /// "Selected" state shows the check and turns the texts black.
+        /// </summary>
+        private object LoadFeeTypeItemTemplate()
+        {
+            var row = new StackLayout
+            {
+                Padding = RelativeThickness(new Thickness(25, 20, 30, 5)),
+                Spacing = RelativeValue(12),
+                Orientation = StackOrientation.Horizontal
+            };
+            var nameScope = new Xamarin.Forms.Internals.NameScope();
+            Xamarin.Forms.Internals.NameScope.SetNameScope(row, nameScope);
+            var tap = new TapGestureRecognizer();
+            tap.Tapped += FeeType_Tapped;
+            row.GestureRecognizers.Add(tap);
+
+            var imgCheck = new Image { Source = "check_black", IsVisible = false };
+            var lbFeeName = new Label
+            {
+                Style = Resource<Style>("medium-black"),
+                FontSize = RelativeValue(18),
+                TextColor = Resource<Color>("colorPlaceholder"),
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalOptions = LayoutOptions.Center
+            };
+            lbFeeName.SetBinding(Label.TextProperty, "Name");
+            var lbFee = new Label
+            {
+                Style = Resource<Style>("medium-black"),
+                FontSize = RelativeValue(18),
+                TextColor = Resource<Color>("colorPlaceholder"),
+                VerticalOptions = LayoutOptions.Center
+            };
+            lbFee.SetBinding(Label.TextProperty, new Binding("Fee", stringFormat: "{0:n0}원"));
+            ((Xamarin.Forms.Internals.INameScope)nameScope).RegisterName("imgCheck", imgCheck);
+            ((Xamarin.Forms.Internals.INameScope)nameScope).RegisterName("lbFeeName", lbFeeName);
+            ((Xamarin.Forms.Internals.INameScope)nameScope).RegisterName("lbFee", lbFee);
+
+            VisualStateManager.SetVisualStateGroups(row, new VisualStateGroupList
+            {
+                new VisualStateGroup
+                {
+                    Name = "CommonStates",
+                    States =
+                    {
+                        new VisualState { Name = "Normal" },
+                        new VisualState
+                        {
+                            Name = "Selected",
+                            Setters =
+                            {
+                                new Setter { TargetName = "imgCheck", Property = IsVisibleProperty, Value = true },
+                                new Setter { TargetName = "lbFeeName", Property = Label.TextColorProperty, Value = Color.Black },
+                                new Setter { TargetName = "lbFee", Property = Label.TextColorProperty, Value = Color.Black }
+                            }
+                        }
+                    }
+                }
+            });
+
+            row.Children.Add(new Grid { WidthRequest = RelativeValue(24), Children = { imgCheck } });
+            row.Children.Add(lbFeeName);
+            row.Children.Add(lbFee);
+            return row;
         }
 	}
 }

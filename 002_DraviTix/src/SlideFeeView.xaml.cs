@@ -30,7 +30,7 @@ namespace DraviTix
         private int curMaxFee;
         private int curFeeUnit;
         private string curCarName;
-        public SlideFeeView(OrderViewModel vm, bool isOrderEdit)
+        public SlideFeeView(OrderViewModel vm, bool isOrderEdit = false)
         {
             InitializeComponent();
 

@@ -1,5 +1,6 @@
 using System;
 using Rg.Plugins.Popup.Pages;
+using DraviTix.Util;
 using Xamarin.Forms;
 
 namespace DraviTix

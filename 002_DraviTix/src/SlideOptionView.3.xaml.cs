@@ -8,7 +8,6 @@ using DraviTix.MarkupExtension;
 
 namespace DraviTix
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SlideOptionView : PopupPage
     {
         #region -- CreateDataTemplate --

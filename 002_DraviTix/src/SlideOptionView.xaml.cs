@@ -228,7 +228,7 @@ namespace DraviTix
             svItemType.ScrollToAsync(frameItemType, ScrollToPosition.Center, true);
 
             // Every item type except RequireConsult shows the motorbike-cargo note.
-            if (curItemType.ID != ItemType.EType.RequireConsult)
+            if (curItemType.ID != EItemType.RequireConsult)
             {
                 gvItemType.Text = "오토바이 적재가능한 물품만 취급합니다.";
                 gvItemType.IsVisible = true;

@@ -1,6 +1,5 @@
 using DraviTix.CustomView;
 using DraviTix.Util;
-using DraviTix.Util.Abstract;
 using DraviTix.Util.JsonModel;
 using Rg.Plugins.Popup.Extensions;
 using System;

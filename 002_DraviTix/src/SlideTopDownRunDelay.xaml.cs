@@ -271,8 +271,8 @@ namespace DraviTix
             if (ffTuple != (0, 0, 0, 0))
             {
                 // 요금재계산
-                m_NewRunFee = ffTuple.outFix + ffTuple.outPlus - ffTuple.outMinu;
-                m_NewConnFee = ffTuple.outConn;
+                m_NewRunFee = ffTuple.defFee + ffTuple.addFee - ffTuple.disFee;
+                m_NewConnFee = ffTuple.connFee;
                 btOk.Text = string.Format("{0:n0}원으로 재요청", m_NewRunFee);
             }
             (sender as View).IsEnabled = true;

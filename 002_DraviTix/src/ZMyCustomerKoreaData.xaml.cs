@@ -36,20 +36,7 @@ namespace DraviTix
             {
                 // Runs on every Appearing, including a return from the address popup, so the list
                 // is reloaded and the source collection replaced each time.
-                var jsonSample = await Landm.GetKoreaCustList(Preferences.Get("userid", null));
-                m_SourceList = jsonSample.ConvertToObservableCollection(
-                    koreaCust => new MyCustomer
-                    {
-                        MainText = koreaCust.NAME + (!koreaCust.TEL.HasData() ? "" : "(" + koreaCust.TEL + ")"),
-                        SubText = $"{koreaCust.ADDR}{(!koreaCust.DETAIL.HasData() ? "" : ", " + koreaCust.DETAIL)}",
-                        CustCode = koreaCust.NKoreaCode.ToString(),
-                        CustName = koreaCust.NAME,
-                        DeptName = koreaCust.DEPARTMENT,
-                        ChargeName = koreaCust.KINDOFWORK,
-                        TelNumber = koreaCust.TEL,
-                        Dong = koreaCust.DONG,
-                        AddressDetail = koreaCust.DETAIL,
-                    });
+                m_SourceList = await App.RestService.GetStartDestListKorea(Preferences.Get("cust_code", null));
                 clvKoreaCustList.ItemsSource = m_SourceList;
             }
             catch (System.Net.WebException ex)
@@ -245,11 +232,11 @@ namespace DraviTix
 
                 if (m_SaveStartDestFailed.Any())
                 {
-                    _ = App.RestService.SendSlack("거래처 복사 실패(SaveStartDest)", string.Join("\n", m_SaveStartDestFailed), nameof(MigrationButton_Clicked));
+                    App.RestService.SendSlack("거래처 복사 실패(SaveStartDest)", string.Join("\n", m_SaveStartDestFailed), nameof(MigrationButton_Clicked));
                 }
                 if (m_SaveConvertedFailed.Any())
                 {
-                    _ = App.RestService.SendSlack("거래처 복사 실패(SaveConverted)", string.Join("\n", m_SaveConvertedFailed), nameof(MigrationButton_Clicked));
+                    App.RestService.SendSlack("거래처 복사 실패(SaveConverted)", string.Join("\n", m_SaveConvertedFailed), nameof(MigrationButton_Clicked));
                 }
 
                 // These lists are fields, so clearing them keeps one run's failures out of the

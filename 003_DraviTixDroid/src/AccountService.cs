@@ -65,7 +65,7 @@ namespace DraviTix.Droid
                 };
 
                 var response = await App.RestService.Request<OtpResponse>(
-                    HttpMethod.Post, url, headers, content, 30, null);
+                    HttpMethod.Post, url, (Dictionary<string, string>)headers, content, 30, null);
 
                 // A null response counts as failure, the same as an exception.
                 return response != null ? response.success : false;

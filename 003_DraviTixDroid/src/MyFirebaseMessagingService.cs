@@ -1,12 +1,10 @@
 using System.Linq;
 using Android.App;
 using Android.Content;
-using Android.Media;
 using Android.Util;
 using AndroidX.Core.App;
 using Firebase.Messaging;
 
-using DraviTix.Model.Order;
 
 namespace DraviTix.Droid
 {

@@ -28,7 +28,7 @@ namespace DraviTix.CustomRenderer
         }
 
 
-        public static BindableProperty BorderLineProperty = BindableProperty.Create("BorderLine", typeof(EBorderLine), typeof(CustomEntry), EBorderLine.None);
+        public static BindableProperty BorderLineProperty = BindableProperty.Create("BorderLine", typeof(EBorderLine), typeof(CustomEntry), EBorderLine.NONE);
 
         public static BindableProperty BorderColorProperty = BindableProperty.Create("BorderColor", typeof(Color), typeof(CustomEntry), Color.Default);
 

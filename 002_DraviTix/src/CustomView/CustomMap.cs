@@ -125,7 +125,7 @@ namespace DraviTix.CustomView
                 Position[] positions = { StartPosition, DestPosition };
                 // Frames both points with 50 units of padding. Any exception goes to the crash
                 // service and the camera stays where it was.
-                this.MoveCamera(CameraUpdateFactory.NewBounds(Bounds.FromPositions(positions), 50));
+                this.MoveCamera(CameraUpdateFactory.NewBounds(Xamarin.Forms.GoogleMaps.Bounds.FromPositions(positions), 50));
             }
             catch (Exception ex)
             {

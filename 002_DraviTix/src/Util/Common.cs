@@ -1,7 +1,6 @@
 using Common_QuickStd;
 using Microsoft.AppCenter.Crashes;
 using DraviTix.NativeService;
-using DraviTix.View;
 using System;
 using System.Collections.Generic;
 using System.Linq;

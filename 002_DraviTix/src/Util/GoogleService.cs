@@ -2,7 +2,6 @@ using Microsoft.AppCenter.Crashes;
 using Plugin.CloudFirestore;
 using DraviTix.Model.Firestore;
 using DraviTix.NativeService;
-using DraviTix.View;
 using System;
 using System.Linq;
 using System.Net.Http;

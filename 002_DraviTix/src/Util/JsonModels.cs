@@ -11,6 +11,10 @@ namespace DraviTix.Util
     public static class TextExtensions
     {
         public static ObservableCollection<T> ToObservableCollection<T>(this IEnumerable<T> col) => new ObservableCollection<T>(col);
+        /// <summary>
+        /// MyUtil.IntParse as an extension (codes and numbers of the server rows).
+        /// </summary>
+        public static int IntParse(this object obj) => Common_QuickStd.MyUtil.IntParse(obj);
         public static string ToSingleDong(this string strDong)
         {
             if (strDong is null) return null;
@@ -161,7 +165,7 @@ namespace DraviTix.Util
             }
             return str;
         }
-        public static string ExtractCardKey(string orderMemo)
+        public static string ExtractCardKey(this string orderMemo)
         {
             if (orderMemo is null) return null;
             var regex = new System.Text.RegularExpressions.Regex(@"\d{8}-\d{2}");
@@ -183,7 +187,7 @@ namespace DraviTix.Util
             }
             return 1;
         }
-        public static string[] ExtractJukyoCargo(string jukyo)
+        public static string[] ExtractJukyoCargo(this string jukyo)
         {
             if (jukyo is null) return null;
 
@@ -229,26 +233,26 @@ namespace DraviTix.Util
             if (string.IsNullOrWhiteSpace(source)) return string.Empty;
             return $"{source.First()}*{source.Last()}";
         }
-        public static string GetSignUrl(string seqNumber)
+        public static string GetSignUrl(this string seqNumber)
         {
             var file = @"E" + seqNumber + ".jpg";
             var result = double.Parse(seqNumber) / 3000;
             var targetFolder = double.Parse(seqNumber) >= 3000 ? "/" + (Math.Truncate(result) * 3000).ToString() : @"/0";
             return "https://sign.example" + targetFolder + "/" + file;
         }
-        public static void AddCustIdJukyo(CustTelData cust, bool isMigrationMode = false)
+        public static void AddCustIdJukyo(this CustTelData cust, bool isMigrationMode = false)
         {
             var cust_code = Xamarin.Essentials.Preferences.Get("cust_code", string.Empty);
             var comp_code = Xamarin.Essentials.Preferences.Get("comp_code", "0").Equals("0") ? cust_code : Xamarin.Essentials.Preferences.Get("comp_code", "0");
             cust.S메모 = isMigrationMode ? $@"주거래처 이전({cust_code})" : $@"주거래처 생성({cust_code})";
             cust.S고객아이디 = $"c{comp_code}" + GetRandomString(new Random(), 4);
         }
-        public static string SelectNameOrDong(string name, string[] siGuDong)
+        public static string SelectNameOrDong(this string name, string[] siGuDong)
         {
             if (!string.IsNullOrWhiteSpace(name)) return name;
             else return siGuDong[2];
         }
-        public static double CalcTruckVanMileage(string carCode, double runFee)
+        public static double CalcTruckVanMileage(this string carCode, double runFee)
         {
             if (carCode == "3" || carCode == "4")
             {
@@ -258,12 +262,12 @@ namespace DraviTix.Util
             }
             else return runFee * 0.1;
         }
-        public static double SelectTotalFee(string sFast, double cTotal, double cUtotal)
+        public static double SelectTotalFee(this string sFast, double cTotal, double cUtotal)
         {
             if (sFast == "M") return cTotal;
             return cUtotal;
         }
-        public static string GetStatusByOrderTime(OrderListData order)
+        public static string GetStatusByOrderTime(this OrderListData order)
         {
             try
             {
@@ -423,7 +427,7 @@ namespace DraviTix.Util
                 return null;
             }
         }
-        public static IEnumerable<MyCustomer> SearchHan(IEnumerable<MyCustomer> custList, string x)
+        public static IEnumerable<MyCustomer> SearchHan(this IEnumerable<MyCustomer> custList, string x)
         {
             var hanList = new[] { 'ㄱ', 'ㄲ', 'ㄴ', 'ㄷ', 'ㄸ', 'ㄹ', 'ㅁ', 'ㅂ', 'ㅃ', 'ㅅ', 'ㅆ', 'ㅇ', 'ㅈ', 'ㅉ', 'ㅊ', 'ㅋ', 'ㅌ', 'ㅍ', 'ㅎ' };
             var engList = new[] { "가", "까", "나", "다", "따", "라", "마", "바", "빠", "사", "싸", "아", "자", "짜", "차", "카", "타", "파", "하" };

@@ -9,7 +9,6 @@ using DraviTix.Util.JsonModel;
 using System.Text;
 using System.Collections.ObjectModel;
 using Newtonsoft.Json;
-using DraviTix.View.CustomerMng;
 using DraviTix.ETC;
 using DraviTix.Model;
 using System.Collections.Generic;
@@ -64,7 +63,7 @@ namespace DraviTix.Util
             var request = new HttpRequestMessage
             {
                 Method = method,
-                RequestUri = new Uri(url),
+                RequestUri = new Uri(SettingsFile.MapHost(url)),
                 Content = httpContent
             };
             try
@@ -1663,7 +1662,7 @@ namespace DraviTix.Util
             string merchantUid,
             string amount,
             string description,
-            string email)
+            string email = "")
         {
             string url = $"https://api.iamport.kr/subscribe/payments/again/";
 

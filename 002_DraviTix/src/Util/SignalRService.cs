@@ -11,7 +11,6 @@ namespace DraviTix.Util
     using Xamarin.Forms;
     using Common_QuickStd;
     using System.Collections.Generic;
-    using DraviTix.Pages;
     using System.Data;
     using System.Linq;
 

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms.GoogleMaps;
+using JsonModel = DraviTix.Util.JsonModel;
 
 namespace DraviTix.ViewModel
 {
@@ -1082,7 +1083,7 @@ namespace DraviTix.ViewModel
                                     && x.출발동.EndsWith(StartSiGuDong[2].ToSingleDong())
                                     && x.도착지시도 == DestSiGuDong[0]
                                     && x.도착지군구 == DestSiGuDong[1]
-                                    && x.도착지동.EndsWith(DestSiGuDong[2].ToSingleDong()))?
+                                    && x.도착동.EndsWith(DestSiGuDong[2].ToSingleDong()))?
                                 .OrderByDescending(x => x.접수시간);
 
                             var fee = history?.FirstOrDefault();
@@ -1353,7 +1354,7 @@ namespace DraviTix.ViewModel
                 // and Incheon. The order is not blocked.
                 if (!StartSiGuDong[0].Contains("서울") && !StartSiGuDong[0].Contains("경기") && !StartSiGuDong[0].Contains("인천"))
                 {
-                    Common.Toast("수도권외 지역에서 출발시 오토바이 배차시간이 길어질 수 있습니다.", Enums.EToastDuration.LONG);
+                    Common.Toast("수도권외 지역에서 출발시 오토바이 배차시간이 길어질 수 있습니다.", EToastDuration.LONG);
                 }
             }
         }
