@@ -1,0 +1,117 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using Android.StandIn;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace DraviTix.Tests
+{
+    /// <summary>
+    /// One run of the app as the program starts it: the server stand-in (one per test run, on a free
+    /// loopback port) and MainActivity on the Android stand-in with a fresh device data folder.
+    /// </summary>
+    public sealed class AppRun : IDisposable
+    {
+        static Process server;
+        static string settingsPath;
+        static readonly HttpClient http = new HttpClient();
+
+        public static string ServerUrl { get; private set; }
+
+        public AndroidDevice Device { get; }
+
+        /// <summary>
+        /// Starts the app; a non-null <paramref name="telNumber"/> is stored as already verified, as
+        /// SmsAuthPage leaves it. The notification permission is granted beforehand.
+        /// </summary>
+        public AppRun(string telNumber = null)
+        {
+            StartServer();
+            string data = Path.Combine(Path.GetTempPath(), "dravitix-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(data);
+            File.WriteAllText(Path.Combine(data, "permissions.txt"), "android.permission.POST_NOTIFICATIONS=granted\n");
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
+            if (telNumber != null)
+                Xamarin.Essentials.Preferences.Set("tel_number", telNumber);
+            Device = AndroidDevice.Start(typeof(DraviTix.Droid.MainActivity).Assembly, settingsPath, data);
+            Device.WaitIdle();
+        }
+
+        /// <summary>True between 00:00 and 07:00 Seoul time, when the startup sequence closes the app.</summary>
+        public static bool InMaintenanceWindow =>
+            TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, TimeZoneInfo.FindSystemTimeZoneById("Asia/Seoul")).Hour < 7;
+
+        /// <summary>Waits for <paramref name="text"/> on the screen and fails with the screen when it doesn't come.</summary>
+        public string Expect(string text, double seconds = 20)
+        {
+            string screen = Device.WaitFor(text, seconds);
+            Assert.True(screen != null, $"'{text}' not shown; screen:\n{Device.ReadScreen()}");
+            return screen;
+        }
+
+        /// <summary>Sends a request to the server stand-in and returns the answer's text.</summary>
+        public static string Call(HttpMethod method, string path, string json = null)
+        {
+            var request = new HttpRequestMessage(method, ServerUrl + path);
+            request.Headers.Add("sToken", "local-synetec-token");
+            if (json != null)
+                request.Content = new StringContent(json, Encoding.UTF8, "application/json");
+            var response = http.Send(request);
+            string text = new StreamReader(response.Content.ReadAsStream()).ReadToEnd();
+            Assert.True(response.IsSuccessStatusCode, $"{path}: {(int)response.StatusCode} {text}");
+            return text;
+        }
+
+        static void StartServer()
+        {
+            if (server != null)
+                return;
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            ServerUrl = $"http://127.0.0.1:{port}";
+
+            string dir = AppContext.BaseDirectory;
+            settingsPath = Path.Combine(dir, "settings.test.json");
+            File.WriteAllText(settingsPath, File.ReadAllText(Path.Combine(dir, "settings.json")).Replace("http://127.0.0.1:5080", ServerUrl));
+            string config = new DirectoryInfo(dir).Parent.Name;
+            string dll = Path.GetFullPath(Path.Combine(dir, "../../../../../stubs/Server/bin", config, "net10.0/Server.dll"));
+            var start = new ProcessStartInfo("dotnet", $"\"{dll}\"") { RedirectStandardOutput = true, RedirectStandardError = true };
+            start.Environment["DRAVITIX_SETTINGS"] = settingsPath;
+            server = Process.Start(start);
+            server.OutputDataReceived += (s, e) => { if (e.Data != null) ServerLog.AppendLine(e.Data); };
+            server.ErrorDataReceived += (s, e) => { };
+            server.BeginOutputReadLine();
+            server.BeginErrorReadLine();
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { server.Kill(); } catch (Exception) { } };
+            for (int i = 0; i < 150; i++)
+            {
+                try
+                {
+                    using var client = new TcpClient("127.0.0.1", port);
+                    return;
+                }
+                catch (SocketException)
+                {
+                    System.Threading.Thread.Sleep(200);
+                }
+            }
+            throw new InvalidOperationException("server stand-in did not start");
+        }
+
+        /// <summary>What the server stand-in printed (OTP codes, pushes, Slack messages).</summary>
+        public static StringBuilder ServerLog { get; } = new StringBuilder();
+
+        public void Dispose()
+        {
+            Device.Stop();
+        }
+    }
+}
