@@ -30,7 +30,7 @@ namespace DraviTix.Tests
         /// Starts the app; a non-null <paramref name="telNumber"/> is stored as already verified, as
         /// SmsAuthPage leaves it. The notification permission is granted beforehand.
         /// </summary>
-        public AppRun(string telNumber = null)
+        public AppRun(string telNumber = null, string custCode = null)
         {
             StartServer();
             string data = Path.Combine(Path.GetTempPath(), "dravitix-test-" + Guid.NewGuid().ToString("N"));
@@ -39,6 +39,8 @@ namespace DraviTix.Tests
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
             if (telNumber != null)
                 Xamarin.Essentials.Preferences.Set("tel_number", telNumber);
+            if (custCode != null)
+                Xamarin.Essentials.Preferences.Set("cust_code", custCode);
             Device = AndroidDevice.Start(typeof(DraviTix.Droid.MainActivity).Assembly, settingsPath, data);
             Device.WaitIdle();
         }
@@ -53,6 +55,21 @@ namespace DraviTix.Tests
             string screen = Device.WaitFor(text, seconds);
             Assert.True(screen != null, $"'{text}' not shown; screen:\n{Device.ReadScreen()}");
             return screen;
+        }
+
+        /// <summary>
+        /// Creates a customer on the server stand-in as the app's registration does (SaveMainInfo with
+        /// code 0) and returns its code; a run started with it as custCode is a logged-in member.
+        /// </summary>
+        public static string CreateCustomer(string telNumber, string name, string place = "역삼동", string extra = "")
+        {
+            StartServer();
+            string save = "/Synetec/CustomerMng/CustomerMng/SaveMainInfo?sUseGbn=Y&sCustName=" + Uri.EscapeDataString(name) + $"&sTelNo={telNumber}&sBasicDong={Uri.EscapeDataString(place)}"
+                + $"&sDong={Uri.EscapeDataString(place)}&sSiDo={Uri.EscapeDataString("서울특별시")}&sGunGu={Uri.EscapeDataString("강남구")}&sLocation={Uri.EscapeDataString(place + " 1")}"
+                + "&nLON=127036000&nLAT=37500000&nCompCode=0&sDealType=1&sRegistGbn=7" + extra;
+            string code = Newtonsoft.Json.Linq.JObject.Parse(Call(HttpMethod.Post, save + "&nCustCode=0")).Value<string>("sCustCode");
+            Call(HttpMethod.Post, save + $"&nCustCode={code}&sCustID=m{code}");
+            return code;
         }
 
         /// <summary>Sends a request to the server stand-in and returns the answer's text.</summary>
