@@ -170,23 +170,24 @@ namespace Xamarin.Essentials
     }
 
     /// <summary>
-    /// The network the device is on: Internet over Wi-Fi unless set (the setters play a change of
-    /// network and raise <see cref="ConnectivityChanged"/>).
+    /// The network the device is on: settings device "network" (a <see cref="NetworkAccess"/> name,
+    /// Internet when absent) over Wi-Fi unless set (the setters play a change of network and raise
+    /// <see cref="ConnectivityChanged"/>).
     /// </summary>
     public static class Connectivity
     {
-        static NetworkAccess networkAccess = NetworkAccess.Internet;
+        static NetworkAccess? networkAccess;
         static IEnumerable<ConnectionProfile> connectionProfiles = new[] { ConnectionProfile.WiFi };
 
         public static event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged;
 
         public static NetworkAccess NetworkAccess
         {
-            get => networkAccess;
+            get => networkAccess ?? Enum.Parse<NetworkAccess>(DeviceSettings.Get("network", "Internet"), true);
             set
             {
                 networkAccess = value;
-                ConnectivityChanged?.Invoke(null, new ConnectivityChangedEventArgs(networkAccess, connectionProfiles));
+                ConnectivityChanged?.Invoke(null, new ConnectivityChangedEventArgs(value, connectionProfiles));
             }
         }
 
@@ -196,7 +197,7 @@ namespace Xamarin.Essentials
             set
             {
                 connectionProfiles = value;
-                ConnectivityChanged?.Invoke(null, new ConnectivityChangedEventArgs(networkAccess, connectionProfiles));
+                ConnectivityChanged?.Invoke(null, new ConnectivityChangedEventArgs(NetworkAccess, connectionProfiles));
             }
         }
     }
