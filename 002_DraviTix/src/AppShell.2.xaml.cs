@@ -264,6 +264,8 @@ namespace DraviTix
             };
             label.SetValue(Label.FontFamilyProperty, Application.Current.Resources["font-regular"]);
             var tap = new TapGestureRecognizer();
+            // The label takes the tap from the flyout row, so the flyout is closed here.
+            tap.Tapped += (s, e) => Current.FlyoutIsPresented = false;
             tap.Tapped += tapped;
             label.GestureRecognizers.Add(tap);
             return label;

@@ -70,17 +70,86 @@ namespace DraviTix.Tests
         }
 
         [Fact]
-        public void Member_StartsOnTheShell_WithTheProfileFromTheServer()
+        public void MemberStartup_ShowsTheNotice_TheFlyoutOpensEachMenu_AndBackAtTheRootExits()
         {
-            string code = AppRun.CreateCustomer("01055550001", "테스트상사");
-            using var run = new AppRun("01055550001", code);
+            string code = AppRun.CreateCustomer("01055550002", "공지상사");
+            using var run = StartWith("01055550002", code, "\"app_notice\": { \"title\": \"\", \"content\": \"\" }",
+                "\"app_notice\": { \"title\": \"\", \"content\": \"설 연휴 배송 안내\" }");
             if (AppRun.InMaintenanceWindow)
             {
                 run.Expect("서버점검 시간입니다.");
                 return;
             }
+            run.Expect("설 연휴 배송 안내");
+            run.Device.Tap("오늘 그만보기");
+            Assert.Equal(DateTime.Now.ToString("yyyy-MM-dd"), Xamarin.Essentials.Preferences.Get("ignore_date_notice", null));
             run.Device.Run("flyout");
-            run.Expect("테스트상사");
+            run.Expect("공지상사");
+            foreach (var (menu, page) in new[] { ("주문 관리", "(OrderUsed)"), ("거래처 관리", "(MyCustomerManager)"), ("결제수단 관리", "(PayManager)"),
+                ("긴급지원센터", "(CustomerCenter)"), ("앱 설정", "(AppSetting)"), ("오더 접수", "(OrderRegist)") })
+            {
+                if (!run.Device.ReadScreen().Contains("(Flyout)"))
+                    run.Device.Run("flyout");
+                run.Device.Tap(menu);
+                run.Expect(page);
+                run.Device.Back();
+            }
+            run.Device.Run("flyout");
+            run.Device.Tap("이용약관");
+            run.Expect("<h3>이용약관");
+            run.Device.Back();
+            run.Device.Run("flyout");
+            run.Device.Tap("개인정보처리방침");
+            run.Expect("<h3>개인정보처리방침");
+            run.Device.Back();
+            run.Device.Run("flyout");
+            run.Device.Tap("사업자정보확인");
+            run.Expect("[웹] https://www.ftc.go.kr/");
+            run.Device.Back();
+            run.Device.Run("flyout");
+            run.Device.Back();
+            Assert.DoesNotContain("(Flyout)", run.Device.ReadScreen());
+            run.Device.Back();
+            Assert.Contains("이전버튼 한번 더 누르시면 종료됩니다.", run.Device.ToastLog);
+            run.Device.Back();
+            Assert.True(run.Device.Finished.WaitOne(TimeSpan.FromSeconds(10)));
+        }
+
+        [Fact]
+        public void BuildBelowTheMinimum_ShowsTheUpdatePage()
+        {
+            using var run = StartWith("01055550003", null, "\"minimum_build\": \"100\"", "\"minimum_build\": \"101\"");
+            if (AppRun.InMaintenanceWindow)
+            {
+                run.Expect("서버점검 시간입니다.");
+                return;
+            }
+            run.Expect("(UpdatePage)");
+            run.Expect("현재버전 : V1.0.0(100)");
+            run.Device.Back();
+            Assert.Contains("이전버튼 한번 더 누르시면 종료됩니다.", run.Device.ToastLog);
+            run.Device.Back();
+            Assert.True(run.Device.Finished.WaitOne(TimeSpan.FromSeconds(10)));
+        }
+
+        /// <summary>
+        /// Starts the app as <see cref="AppRun"/> does, on the test settings with <paramref name="from"/> replaced by
+        /// <paramref name="to"/> (Remote Config values are read at the start; the file is put back afterwards).
+        /// </summary>
+        static AppRun StartWith(string tel, string code, string from, string to)
+        {
+            string path = Path.Combine(AppContext.BaseDirectory, "settings.test.json");
+            string text = File.ReadAllText(path);
+            Assert.Contains(from, text);
+            File.WriteAllText(path, text.Replace(from, to));
+            try
+            {
+                return new AppRun(tel, code);
+            }
+            finally
+            {
+                File.WriteAllText(path, text);
+            }
         }
 
         /// <summary>The code the OTP stand-in "sent" to <paramref name="phone"/> (its log line), the latest one.</summary>
