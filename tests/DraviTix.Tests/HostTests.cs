@@ -1,0 +1,69 @@
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using Common_QuickStd;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Plugin.StoreReview;
+using Xunit;
+
+namespace DraviTix.Tests
+{
+    /// <summary>What Android hands to the app: pushes, their notifications, the order link and the back key.</summary>
+    public class HostTests
+    {
+        [Fact]
+        public void PushesAndTheOrderLink_OpenWhenStartupIsDone()
+        {
+            string code = AppRun.CreateCustomer("01055550231", "푸시상사");
+            string first = InsertOrder(code, "푸시상사", "01055550231", "대치동");
+            string second = InsertOrder(code, "푸시상사", "01055550231", "삼성동");
+            using var run = new AppRun("01055550231", code);
+            if (AppRun.InMaintenanceWindow)
+            {
+                run.Expect("서버점검 시간입니다.");
+                return;
+            }
+            run.Expect("(DashBoard)");
+            double mileage = AppShell.Instance.VM.Mileage;
+            run.Device.Run($"push sTitle=배차 \"sBody=기사님이 배정되었습니다\" sOrderGroup={first} sMileage=1000 sInsertKey=7");
+            Assert.Equal(mileage - 1000, AppShell.Instance.VM.Mileage);
+            run.Expect("<1> 배차: 기사님이 배정되었습니다");
+            run.Device.Run("notification 1");
+            run.Expect("서울특별시 강남구 대치동");
+
+            run.Device.OpenUri($"dravitix://quick?order={second}");
+            run.Expect("서울특별시 강남구 삼성동");
+            Assert.DoesNotContain("대치동", run.Device.ReadScreen());
+
+            var review = (StoreReviewImplementation)CrossStoreReview.Current;
+            int reviews = review.RequestCount;
+            run.Device.Run("push sTitle=입금완료 \"sBody=입금이 확인되었습니다\"");
+            run.Device.Run("notification 1");
+            Assert.Equal(reviews + 1, review.RequestCount);
+
+            run.Device.Run("push sTitle=공지 \"sBody=내일은 휴무입니다\"");
+            run.Device.Run("notification 1");
+            run.Expect("(PopupAlert)");
+            run.Expect("전달사항");
+            run.Expect("내일은 휴무입니다");
+            run.Device.Back();
+            Assert.Contains("(OrderTrack)", run.Device.ReadScreen());
+            Assert.DoesNotContain("내일은 휴무입니다", run.Device.ReadScreen());
+            run.Device.Back();
+            run.Expect("(DashBoard)");
+        }
+
+        /// <summary>Registers an order of the customer on the server stand-in as the app's insert sends it; returns its number.</summary>
+        static string InsertOrder(string custCode, string name, string tel, string destDong)
+        {
+            var table = MySynetec.CreateSaveOrderPureTable(int.Parse(custCode), name, tel, "", "", int.Parse(custCode), name, tel, "", "",
+                "서울특별시", "강남구", "역삼동", "", 45732960, 13500000, "서울특별시 강남구 역삼동 1 / ", 0, destDong, "01099990000", "", "",
+                "서울특별시", "강남구", destDong, "", 45742680, 13499820, $"서울특별시 강남구 {destDong} 2 / ", "Y", 20000, 0, 0, 0, 20000, 20000, 0,
+                "", "", "", "10", "3", "", "", "Y", "token/@/INT10", dStDtDist: 3.2, sFeeGbn: "1", sCarKind: "1", sCarType: null,
+                sReserveGbn: "1", sRsvFreeTime: "", nReserveFreeDtTime: 0);
+            string answer = AppRun.Call(HttpMethod.Post, "/Synetec/Order/RcptState/InsertOrderTodayByPureTable", JsonConvert.SerializeObject(table));
+            return JObject.Parse(answer).Value<string>("sMessage");
+        }
+    }
+}
