@@ -80,6 +80,8 @@ namespace DraviTix
             // This completes the basic-info wait even though the user is logged out, so code
             // awaiting it does not hang.
             App.IsBasicInfoCompleted.TrySetResult(true);
+            // Startup ends here, so pushes and links waiting for it open for the guest.
+            App.IsFirstLoadingCompleted.TrySetResult(true);
             Common.Toast("로그아웃 되었습니다.", EToastDuration.SHORT);
             // The old handler is removed before the new one is added so the tap never runs both.
             // Removing a handler that is not attached does nothing.

@@ -54,6 +54,37 @@ namespace DraviTix.Tests
             run.Expect("(DashBoard)");
         }
 
+        [Fact]
+        public void SuspendedMember_IsLoggedOut_AndTheOrderLinkStillOpens()
+        {
+            string code = AppRun.CreateCustomer("01055550232", "정지상사");
+            string seq = InsertOrder(code, "정지상사", "01055550232", "대치동");
+            AppRun.Call(HttpMethod.Post, $"/callcenter/customer/{code}", "{\"사용여부\":\"N\"}");
+            using var run = new AppRun("01055550232", code);
+            if (AppRun.InMaintenanceWindow)
+            {
+                run.Expect("서버점검 시간입니다.");
+                return;
+            }
+            run.Expect("기존 고객정보가 존재하지 않아 로그아웃 됩니다.");
+            run.Device.Answer("확인");
+            Assert.Contains("로그아웃 되었습니다.", run.Device.ToastLog);
+            Assert.Null(Xamarin.Essentials.Preferences.Get("cust_code", null));
+            run.Device.OpenUri($"dravitix://quick?order={seq}");
+            run.Expect("(OrderTrack)");
+            run.Expect("서울특별시 강남구 대치동");
+        }
+
+        [Fact]
+        public void SlackReport_GoesToTheHostOfTheSettings()
+        {
+            using var run = new AppRun("01055550233");
+            App.RestService.SendSlack("점검", "슬랙 경로 확인");
+            for (int i = 0; i < 50 && !AppRun.ServerLog.ToString().Contains("슬랙 경로 확인"); i++)
+                System.Threading.Thread.Sleep(100);
+            Assert.Contains("[slack] services/YOUR_WEBHOOK_PATH", AppRun.ServerLog.ToString());
+        }
+
         /// <summary>Registers an order of the customer on the server stand-in as the app's insert sends it; returns its number.</summary>
         static string InsertOrder(string custCode, string name, string tel, string destDong)
         {

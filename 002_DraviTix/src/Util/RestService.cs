@@ -1753,7 +1753,7 @@ namespace DraviTix.Util
                             + $"\"attachments\":[{{\"fallback\":\"{category}:{custName}({telNumber})\","
                             + $"\"pretext\":\"{category}:{custName}({telNumber})\","
                             + $"\"color\":\"#D00000\",\"fields\":[{{\"title\":\"{title}\",\"value\":\"{System.Web.HttpUtility.JavaScriptStringEncode(content)}\",\"short\":false}}]}}]}}";
-                MyHttp.Post(url, json, null, 3000);
+                MyHttp.Post(SettingsFile.MapHost(url), json, null, 3000);
             });
         }
 
