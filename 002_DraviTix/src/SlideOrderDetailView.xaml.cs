@@ -94,6 +94,9 @@ namespace DraviTix
 
         private async void SlideOrderDetailView_Appearing(object sender, EventArgs e)
         {
+            // A card order's receipt is the Iamport payment made under the order number.
+            if (OrderInfo.요금구분 == "6" && receiptUrl == null)
+                receiptUrl = await App.RestService.GetCardReceiptUrl(OrderInfo.오더번호.ToString());
         }
 
         public async Task Show()

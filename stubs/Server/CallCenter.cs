@@ -143,6 +143,11 @@ namespace DraviTix.Server
                     r.Lat = o.D("도착지LAT");
                     SetStatus(o, MyCommon_Var.c_sFinish);
                     Settle(o);
+                    if (o.S("요금구분") == "6")
+                    {
+                        // A card order is charged on its card key (오더메모 "token/@/INTnn/@/key") under the order number, VAT added.
+                        IamportApi.Pay(o.S("오더메모")?.Split("/@/").ElementAtOrDefault(2), o.Seq.ToString("0"), Math.Round(o.D("전체금액") * 1.1), $"{o.S("출발지동명")} > {o.S("도착지동명")}");
+                    }
                     return null;
                 case "cancel":
                     if (status == MyCommon_Var.c_sFinish || status == MyCommon_Var.c_sCancel)

@@ -30,6 +30,29 @@ namespace DraviTix.Server
             return tokens.TryGetValue(req.Headers["Authorization"].ToString(), out long expires) && expires > Now;
         }
 
+        /// <summary>A charge of a registered card: paid only while approved, else failed.</summary>
+        public static Dictionary<string, object> Pay(string uid, string merchantUid, double amount, string name, string email = "")
+        {
+            lock (tokens)
+            {
+                bool paid = approved && uid != null && cards.ContainsKey(uid);
+                string impUid = $"imp_{nextPay++:000000000000}";
+                var pay = new Dictionary<string, object>
+                {
+                    ["imp_uid"] = impUid, ["merchant_uid"] = merchantUid, ["pay_method"] = "card",
+                    ["pg_provider"] = "nice", ["name"] = name, ["amount"] = amount, ["cancel_amount"] = 0,
+                    ["currency"] = "KRW", ["buyer_email"] = email, ["customer_uid"] = uid,
+                    ["card_name"] = paid ? cards[uid]["card_name"] : null, ["status"] = paid ? "paid" : "failed",
+                    ["paid_at"] = paid ? Now : 0, ["failed_at"] = paid ? 0 : Now,
+                    ["fail_reason"] = paid ? null : uid != null && cards.ContainsKey(uid) ? "결제가 승인되지 않았습니다." : "등록되지 않은 카드입니다.",
+                    ["receipt_url"] = paid ? $"{Program.Settings.Value<string>("server")}/iamport/receipts/{impUid}" : null
+                };
+                payments[impUid] = pay;
+                Console.WriteLine($"[iamport] {uid} {merchantUid} {amount} -> {pay["status"]}");
+                return pay;
+            }
+        }
+
         public static void Map(WebApplication app)
         {
             var keys = Program.Settings.SelectToken("defined.IAMPORT_HEADER");
@@ -114,21 +137,32 @@ namespace DraviTix.Server
                     {
                         return Answer(null, -1, "Unauthorized", 401);
                     }
-                    string uid = form["customer_uid"];
-                    bool paid = approved && cards.ContainsKey(uid);
                     double.TryParse(form["amount"], out double amount);
-                    var pay = new Dictionary<string, object>
+                    return Answer(Pay(form["customer_uid"], form["merchant_uid"].ToString(), amount, form["name"].ToString(), form["email"].ToString()));
+                }
+            });
+
+            app.MapGet("/iamport/receipts/{impUid}", (string impUid) =>
+            {
+                lock (tokens)
+                {
+                    return payments.TryGetValue(impUid, out var p) && (string)p["status"] == "paid"
+                        ? Results.Content($"<html><body><h3>카드 영수증</h3><p>{p["name"]}</p><p>{p["card_name"]} {p["amount"]:n0}원</p></body></html>", "text/html; charset=utf-8")
+                        : Results.NotFound();
+                }
+            });
+
+            // The payment made under a merchant_uid (the call centre charges a card order under its order number).
+            app.MapGet("/iamport/payments/find/{merchantUid}/{status}", (string merchantUid, string status, HttpRequest req) =>
+            {
+                lock (tokens)
+                {
+                    if (!Authorized(req))
                     {
-                        ["imp_uid"] = $"imp_{nextPay++:000000000000}", ["merchant_uid"] = form["merchant_uid"].ToString(), ["pay_method"] = "card",
-                        ["pg_provider"] = "nice", ["name"] = form["name"].ToString(), ["amount"] = amount, ["cancel_amount"] = 0,
-                        ["currency"] = "KRW", ["buyer_email"] = form["email"].ToString(), ["customer_uid"] = uid,
-                        ["card_name"] = paid ? cards[uid]["card_name"] : null, ["status"] = paid ? "paid" : "failed",
-                        ["paid_at"] = paid ? Now : 0, ["failed_at"] = paid ? 0 : Now,
-                        ["fail_reason"] = paid ? null : cards.ContainsKey(uid) ? "결제가 승인되지 않았습니다." : "등록되지 않은 카드입니다."
-                    };
-                    payments[(string)pay["imp_uid"]] = pay;
-                    Console.WriteLine($"[iamport] {uid} {amount} -> {pay["status"]}");
-                    return Answer(pay);
+                        return Answer(null, -1, "Unauthorized", 401);
+                    }
+                    var pay = payments.Values.LastOrDefault(p => (string)p["merchant_uid"] == merchantUid && (string)p["status"] == status);
+                    return pay != null ? Answer(pay) : Answer(null, 1, "존재하지 않는 결제정보입니다.", 404);
                 }
             });
 
