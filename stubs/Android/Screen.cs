@@ -454,8 +454,11 @@ namespace Android.StandIn
             if (itemsView is StructuredItemsView structured && structured.Header is View header)
                 Walk(header, sb, depth, enabled, tap, null, null);
             var source = itemsView.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
-            if (itemsView is GroupableItemsView groupable && groupable.IsGrouped)
-                source = source.SelectMany(g => (g as IEnumerable)?.Cast<object>() ?? new[] { g }).ToList();
+            var headers = new HashSet<object>();
+            var groupable = itemsView as GroupableItemsView;
+            if (groupable != null && groupable.IsGrouped)
+                source = source.SelectMany(g => (groupable.GroupHeaderTemplate != null && headers.Add(g) ? new[] { g } : new object[0])
+                    .Concat((g as IEnumerable)?.Cast<object>() ?? new[] { g })).ToList();
             var views = itemViews.GetOrCreateValue(itemsView);
             foreach (var gone in views.Keys.Except(source).ToList())
                 views.Remove(gone);
@@ -472,6 +475,18 @@ namespace Android.StandIn
             var selectable = itemsView as SelectableItemsView;
             foreach (var item in source)
             {
+                if (headers.Contains(item))
+                {
+                    // A group's header, made from the group header template with the group as binding context.
+                    Walk(ItemView(itemsView, item, () =>
+                    {
+                        var template = groupable.GroupHeaderTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, itemsView) : groupable.GroupHeaderTemplate;
+                        var content = template.CreateContent() as View;
+                        content.BindingContext = item;
+                        return content;
+                    }), sb, depth, enabled, tap, null, null);
+                    continue;
+                }
                 var view = ItemView(itemsView, item, () =>
                 {
                     var template = itemsView.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, itemsView) : itemsView.ItemTemplate;
@@ -516,6 +531,23 @@ namespace Android.StandIn
                 device.OnCrash(e is System.Reflection.TargetInvocationException t ? t.InnerException : e);
             }
             prepared.Add(element, renderer ?? new object());
+            if (element is Page page)
+            {
+                // As the page's renderers would: every ScrollView of the page, shown or not, answers its scroll requests.
+                void Hook(Element e)
+                {
+                    if (e is ScrollView scroll)
+                    {
+                        var controller = (IScrollViewController)scroll;
+                        controller.ScrollToRequested += (s, args) => controller.SendScrollFinished();
+                        controller.SendScrollFinished();
+                    }
+                    foreach (var child in ((IElementController)e).LogicalChildren.ToList())
+                        Hook(child);
+                }
+                Hook(page);
+                page.DescendantAdded += (s, e) => Hook(e.Element);
+            }
             ((IVisualElementController)element).FocusChangeRequested += (s, e) =>
             {
                 Focus(e.Focus ? element : null);

@@ -68,6 +68,28 @@ namespace DraviTix.Server
                 });
             });
 
+            // Places whose building, jibun or road address holds every word; 15 a page as Kakao gives.
+            app.MapGet("/kakao/v2/local/search/keyword.json", (HttpRequest req) =>
+            {
+                if (req.Headers["Authorization"] != key)
+                {
+                    return Results.StatusCode(401);
+                }
+                string[] words = (req.Q("query") ?? "").Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                var found = places.Where(p => words.Length > 0 && words.All(w => (p.Building + " " + p.Jibun + " " + p.RoadName).Contains(w))).ToList();
+                int page = req.N("page") > 0 ? (int)req.N("page") : 1;
+                return Program.Json(new Dictionary<string, object>
+                {
+                    ["documents"] = found.Skip((page - 1) * 15).Take(15).Select(p => new Dictionary<string, object>
+                    {
+                        ["place_name"] = string.IsNullOrEmpty(p.Building) ? p.Jibun : p.Building, ["address_name"] = p.Jibun,
+                        ["road_address_name"] = p.RoadName, ["phone"] = "", ["x"] = p.Lon.ToString(CultureInfo.InvariantCulture),
+                        ["y"] = p.Lat.ToString(CultureInfo.InvariantCulture)
+                    }).ToList(),
+                    ["meta"] = new Dictionary<string, object> { ["is_end"] = page * 15 >= found.Count, ["pageable_count"] = found.Count, ["total_count"] = found.Count }
+                });
+            });
+
             app.MapGet("/kakao/v2/local/geo/coord2address.json", (HttpRequest req) =>
             {
                 if (req.Headers["Authorization"] != key)

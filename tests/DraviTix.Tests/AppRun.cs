@@ -66,7 +66,7 @@ namespace DraviTix.Tests
             StartServer();
             string save = "/Synetec/CustomerMng/CustomerMng/SaveMainInfo?sUseGbn=Y&sCustName=" + Uri.EscapeDataString(name) + $"&sTelNo={telNumber}&sBasicDong={Uri.EscapeDataString(place)}"
                 + $"&sDong={Uri.EscapeDataString(place)}&sSiDo={Uri.EscapeDataString("서울특별시")}&sGunGu={Uri.EscapeDataString("강남구")}&sLocation={Uri.EscapeDataString(place + " 1")}"
-                + "&nLON=127036000&nLAT=37500000&nCompCode=0&sDealType=1&sRegistGbn=7" + extra;
+                + "&nLON=45733080&nLAT=13500000&nCompCode=0&sDealType=1&sRegistGbn=7" + extra;
             string code = Newtonsoft.Json.Linq.JObject.Parse(Call(HttpMethod.Post, save + "&nCustCode=0")).Value<string>("sCustCode");
             Call(HttpMethod.Post, save + $"&nCustCode={code}&sCustID=m{code}");
             return code;
