@@ -23,7 +23,7 @@ namespace DraviTix
         private OrderViewModel VM { get; set; }
         private bool m_IsStart;
         private string m_Keyword;
-        private ObservableCollection<MySearch> m_SearchList;
+        private MyGroup<MySearch> m_SearchList;
         private int m_CurPage;
         private bool m_IsRunning;
 
@@ -69,7 +69,7 @@ namespace DraviTix
             }
             indicator.IsVisible = true;
             m_Keyword = keyword.Trim();
-            m_SearchList = new ObservableCollection<MySearch>();
+            m_SearchList = new MyGroup<MySearch>("검색결과", new ObservableCollection<MySearch>());
             bool isEnd = await App.RestService.GetKakaoKeywordData(m_Keyword, m_SearchList, 1);
             m_CurPage = isEnd ? 0 : 1;
             clvMain.RemainingItemsThreshold = isEnd ? -1 : 3;
@@ -78,7 +78,7 @@ namespace DraviTix
             var customers = App.MyCustomers.SearchHan(m_Keyword).ToObservableCollection();
             if (customers.Any())
                 groups.Add(new MyGroup<MyCustomer>("거래처", customers));
-            groups.Add(new MyGroup<MySearch>("검색결과", m_SearchList));
+            groups.Add(m_SearchList);
             clvMain.ItemsSource = groups;
             indicator.IsVisible = false;
         }

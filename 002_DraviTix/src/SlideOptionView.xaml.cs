@@ -37,6 +37,8 @@ namespace DraviTix
         public SlideOptionView(OrderViewModel vm)
         {
             InitializeComponent();
+            BindableLayout.SetItemTemplate(slCourseType, new DataTemplate(LoadDataTemplate));
+            BindableLayout.SetItemTemplate(slItemType, CreateItemTypeTemplate());
 
             VM = vm;
 

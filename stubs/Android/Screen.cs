@@ -379,10 +379,10 @@ namespace Android.StandIn
                         Line(taps.Count > 0 ? "[누름] " + text : text, null, text);
                     return;
                 case Button button:
-                    Line("[버튼] " + (button.Text ?? Source(button.ImageSource)), () => ((IButtonController)button).SendClicked(), button.Text);
+                    Line("[버튼] " + (button.Text ?? Source(button.ImageSource)), () => Press(button), button.Text);
                     return;
                 case ImageButton imageButton:
-                    Line($"[버튼] ({Source(imageButton.Source)})", () => ((IButtonController)imageButton).SendClicked(), Source(imageButton.Source));
+                    Line($"[버튼] ({Source(imageButton.Source)})", () => Press(imageButton), Source(imageButton.Source));
                     return;
                 case Image image:
                     if (taps.Count > 0)
@@ -439,6 +439,14 @@ namespace Android.StandIn
             }
             foreach (var child in ((IElementController)element).LogicalChildren.ToList())
                 Walk(child, sb, depth, enabled, tap, items, item);
+        }
+
+        /// <summary>A finger's tap on a button: pressed, released, then clicked.</summary>
+        static void Press(IButtonController button)
+        {
+            button.SendPressed();
+            button.SendReleased();
+            button.SendClicked();
         }
 
         static string Shown(string text, string placeholder, bool password)
@@ -673,6 +681,8 @@ namespace Android.StandIn
                 case "enter":
                     if (!(element is Entry entryToComplete))
                         return "입력란이 아닙니다";
+                    // As the entry renderer's done key: the entry loses focus, then Completed.
+                    Focus(null);
                     ((IEntryController)entryToComplete).SendCompleted();
                     return null;
                 case "pick":
