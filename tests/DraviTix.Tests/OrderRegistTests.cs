@@ -97,6 +97,8 @@ namespace DraviTix.Tests
             run.Device.Tap("서울 강남구 역삼동 858");
             string screen = run.Expect("도착지 / 서울 강남구 역삼동 858");
             Assert.Contains("오토바이, 편도", screen);
+            screen = run.Device.Run("check " + LineNo(screen, "[ ]", 1));
+            Assert.Contains("도착지를 거래처로 등록합니다.", run.Device.ToastLog);
             screen = TapLine(run, screen, "[누름] 변경", 4);
             run.Device.Type("남기실 메모를 입력해주세요", "경비실에 맡겨주세요");
             run.Device.Tap("적용");
@@ -111,11 +113,10 @@ namespace DraviTix.Tests
 
             run.Device.Back();
             run.Device.Tap("오더 접수");
-            run.Device.Tap("도착지");
-            run.Device.Type("검색어를 입력해주세요", "강남역");
-            run.Device.Tap("검색");
-            run.Device.Tap("서울 강남구 역삼동 858");
-            screen = run.Expect("도착지 / 서울 강남구 역삼동 858");
+            // The receiver saved with the first order is now one of the member's customers.
+            screen = run.Device.Tap("도착지");
+            screen = TapLine(run, screen, "[항목] 강남역 / 서울 강남구 역삼동 858", 1);
+            Assert.Contains("도착지 / 서울 강남구 역삼동 858", screen);
             screen = TapLine(run, screen, "[누름] 변경", 6);
             run.Device.Tap("카드 추가하기");
             foreach (var (entry, text) in new[] { ("7", "1234"), ("8", "5678"), ("9", "1234"), ("10", "5678"), ("MM", "12"), ("YY", "30"), ("생년월일", "900101") })
