@@ -139,14 +139,8 @@ namespace DraviTix.Tests
             var korea = TimeZoneInfo.FindSystemTimeZoneById("Asia/Seoul");
             var seoulTomorrow = TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, korea).Date.AddDays(1).AddHours(11);
             var at = TimeZoneInfo.ConvertTime(seoulTomorrow, korea, TimeZoneInfo.Local);
-            var ko = new CultureInfo("ko-KR");
-            screen = TapLine(run, screen, "[누름] 변경", 3);
-            screen = TapLine(run, screen, "[누름] " + at.ToString("MM dd ddd", ko));
-            screen = TapLine(run, screen, "[누름] " + at.ToString("tt", ko));
-            screen = TapLine(run, screen, "[누름] " + (at.Hour % 12 == 0 ? 12 : at.Hour % 12));
-            TapLine(run, screen, "[누름] 00");
-            screen = run.Device.Tap("변경하기");
-            Assert.Contains(at.ToString("M/d(ddd) HH:mm", ko), screen);
+            screen = PickTime(run, TapLine(run, screen, "[누름] 변경", 3), at);
+            Assert.Contains(at.ToString("M/d(ddd) HH:mm", new CultureInfo("ko-KR")), screen);
 
             run.Device.Tap("오더 접수");
             run.Expect("예약 오더입니다.");
@@ -160,6 +154,35 @@ namespace DraviTix.Tests
             Assert.Equal("2", (string)second["요금구분"]);
             Assert.Equal("3", (string)second["배송구분"]);
             Assert.Equal("90", (string)second["상태"]);
+        }
+
+        /// <summary>Taps a time on SlideDateTimeView's wheels (date, AM/PM, hour, minute) in the device's zone, then 변경하기.</summary>
+        static string PickTime(AppRun run, string screen, DateTime at)
+        {
+            var ko = new CultureInfo("ko-KR");
+            screen = TapLine(run, screen, "[누름] " + at.ToString("MM dd ddd", ko));
+            screen = TapLine(run, screen, "[누름] " + at.ToString("tt", ko));
+            screen = TapLine(run, screen, "[누름] " + (at.Hour % 12 == 0 ? 12 : at.Hour % 12));
+            TapLine(run, screen, "[누름] " + at.ToString("mm"));
+            return run.Device.Tap("변경하기");
+        }
+
+        /// <summary>SlideDateTimeView refuses a past time, and a time outside 08:00~22:00 in Seoul whatever the device's zone.</summary>
+        [Fact]
+        public void Reservation_RefusesPastTimes_AndHoursOutsideServiceInSeoul()
+        {
+            using var run = Open("01055551303", "예약상사");
+            if (run == null)
+                return;
+            string screen = TapLine(run, run.Device.ReadScreen(), "[누름] 변경", 3);
+            screen = PickTime(run, screen, DateTime.Today);
+            Assert.Contains("현재시간 이후로 설정 바랍니다.", run.Device.ToastLog);
+            Assert.Contains("예약일시 설정", screen);
+            var korea = TimeZoneInfo.FindSystemTimeZoneById("Asia/Seoul");
+            var late = TimeZoneInfo.ConvertTime(TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, korea).Date.AddDays(1).AddHours(22), korea, TimeZoneInfo.Local);
+            screen = PickTime(run, screen, late);
+            Assert.Contains("운영시간은 08:00~22:00 입니다.", screen);
+            Assert.Contains("예약일시 설정", screen);
         }
 
         /// <summary>SlideFeeView: 1,000-won steps, the vehicle minimum, and an edit that keeps the base fee with the rise as extra.</summary>
