@@ -379,10 +379,10 @@ namespace Android.StandIn
                         Line(taps.Count > 0 ? "[누름] " + text : text, null, text);
                     return;
                 case Button button:
-                    Line("[버튼] " + (button.Text ?? Source(button.ImageSource)), () => ((IButtonController)button).SendClicked(), button.Text);
+                    Line("[버튼] " + (button.Text ?? Source(button.ImageSource)), () => Press(button), button.Text);
                     return;
                 case ImageButton imageButton:
-                    Line($"[버튼] ({Source(imageButton.Source)})", () => ((IButtonController)imageButton).SendClicked(), Source(imageButton.Source));
+                    Line($"[버튼] ({Source(imageButton.Source)})", () => Press(imageButton), Source(imageButton.Source));
                     return;
                 case Image image:
                     if (taps.Count > 0)
@@ -441,6 +441,14 @@ namespace Android.StandIn
                 Walk(child, sb, depth, enabled, tap, items, item);
         }
 
+        /// <summary>A finger's tap on a button: pressed, released, then clicked.</summary>
+        static void Press(IButtonController button)
+        {
+            button.SendPressed();
+            button.SendReleased();
+            button.SendClicked();
+        }
+
         static string Shown(string text, string placeholder, bool password)
         {
             if (string.IsNullOrEmpty(text))
@@ -454,8 +462,11 @@ namespace Android.StandIn
             if (itemsView is StructuredItemsView structured && structured.Header is View header)
                 Walk(header, sb, depth, enabled, tap, null, null);
             var source = itemsView.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
-            if (itemsView is GroupableItemsView groupable && groupable.IsGrouped)
-                source = source.SelectMany(g => (g as IEnumerable)?.Cast<object>() ?? new[] { g }).ToList();
+            var headers = new HashSet<object>();
+            var groupable = itemsView as GroupableItemsView;
+            if (groupable != null && groupable.IsGrouped)
+                source = source.SelectMany(g => (groupable.GroupHeaderTemplate != null && headers.Add(g) ? new[] { g } : new object[0])
+                    .Concat((g as IEnumerable)?.Cast<object>() ?? new[] { g })).ToList();
             var views = itemViews.GetOrCreateValue(itemsView);
             foreach (var gone in views.Keys.Except(source).ToList())
                 views.Remove(gone);
@@ -472,6 +483,18 @@ namespace Android.StandIn
             var selectable = itemsView as SelectableItemsView;
             foreach (var item in source)
             {
+                if (headers.Contains(item))
+                {
+                    // A group's header, made from the group header template with the group as binding context.
+                    Walk(ItemView(itemsView, item, () =>
+                    {
+                        var template = groupable.GroupHeaderTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, itemsView) : groupable.GroupHeaderTemplate;
+                        var content = template.CreateContent() as View;
+                        content.BindingContext = item;
+                        return content;
+                    }), sb, depth, enabled, tap, null, null);
+                    continue;
+                }
                 var view = ItemView(itemsView, item, () =>
                 {
                     var template = itemsView.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, itemsView) : itemsView.ItemTemplate;
@@ -516,6 +539,23 @@ namespace Android.StandIn
                 device.OnCrash(e is System.Reflection.TargetInvocationException t ? t.InnerException : e);
             }
             prepared.Add(element, renderer ?? new object());
+            if (element is Page page)
+            {
+                // As the page's renderers would: every ScrollView of the page, shown or not, answers its scroll requests.
+                void Hook(Element e)
+                {
+                    if (e is ScrollView scroll)
+                    {
+                        var controller = (IScrollViewController)scroll;
+                        controller.ScrollToRequested += (s, args) => controller.SendScrollFinished();
+                        controller.SendScrollFinished();
+                    }
+                    foreach (var child in ((IElementController)e).LogicalChildren.ToList())
+                        Hook(child);
+                }
+                Hook(page);
+                page.DescendantAdded += (s, e) => Hook(e.Element);
+            }
             ((IVisualElementController)element).FocusChangeRequested += (s, e) =>
             {
                 Focus(e.Focus ? element : null);
@@ -641,6 +681,8 @@ namespace Android.StandIn
                 case "enter":
                     if (!(element is Entry entryToComplete))
                         return "입력란이 아닙니다";
+                    // As the entry renderer's done key: the entry loses focus, then Completed.
+                    Focus(null);
                     ((IEntryController)entryToComplete).SendCompleted();
                     return null;
                 case "pick":
