@@ -21,10 +21,11 @@ namespace DraviTix {
                 // 스레드에 의한 Status 변경 Wait 하기
                 await tcs_Status.Task;
             }
-            // None and RunDelay get no new token source or completion source, so a later call will
-            // still find the previous pair here.
+            // None, Finding and RunDelay get no new token source or completion source (their worker
+            // runs no status loop to complete it), so a later call will still find the previous pair here.
             switch (status) {
                 case EOrderStatus.None:
+                case EOrderStatus.Finding:
                 case EOrderStatus.RunDelay: break;
                 default: {
                     cts_Status = new CancellationTokenSource();

@@ -616,7 +616,7 @@ namespace Android.StandIn
                 return "대상이 없습니다";
             Func<Element, bool> kind = verb switch
             {
-                "type" => e => e is InputView || e is DatePicker || e is TimePicker,
+                "type" => e => e is InputView || e is DatePicker || e is TimePicker || e is Slider,
                 "enter" => e => e is Entry,
                 "pick" => e => e is Picker,
                 "check" => e => e is CheckBox || e is Switch || e is RadioButton,
@@ -685,6 +685,9 @@ namespace Android.StandIn
                 case TimePicker time when TimeSpan.TryParse(text, out var span):
                     Focus(time);
                     time.Time = span;
+                    return null;
+                case Slider slider when double.TryParse(text, out var value):
+                    slider.Value = value;
                     return null;
                 default:
                     return "입력할 수 없습니다";

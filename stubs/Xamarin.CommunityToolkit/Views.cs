@@ -292,6 +292,15 @@ namespace Xamarin.CommunityToolkit.UI.Views
 
         public event EventHandler UpperValueChanged;
 
+        /// <summary>The upper thumb as a plain slider over 0..<see cref="MaximumValue"/>, so a screen can move it.</summary>
+        public RangeSlider()
+        {
+            var thumb = new Slider();
+            thumb.SetBinding(Slider.MaximumProperty, new Binding(nameof(MaximumValue), source: this));
+            thumb.SetBinding(Slider.ValueProperty, new Binding(nameof(UpperValue), BindingMode.TwoWay, source: this));
+            Content = thumb;
+        }
+
         public double MinimumValue
         {
             get => (double)GetValue(MinimumValueProperty);
