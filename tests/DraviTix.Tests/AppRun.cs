@@ -129,6 +129,11 @@ namespace DraviTix.Tests
         public void Dispose()
         {
             Device.Stop();
+            // The process ends on a device: the next run gets new services (the hub login is the
+            // phone number read when SignalRService is made).
+            foreach (var field in typeof(DraviTix.App).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static))
+                if (field.Name.EndsWith("Service"))
+                    field.SetValue(null, null);
         }
     }
 }

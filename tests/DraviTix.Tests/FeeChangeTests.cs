@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Net.Http;
 using Common_QuickStd;
 using Newtonsoft.Json;
@@ -31,12 +32,20 @@ namespace DraviTix.Tests
             return (JObject)JObject.Parse(AppRun.Call(HttpMethod.Get, $"/Synetec/Order/RcptState/GetOrderInfoBySeqNo?dSeqNo={seq}&nOrderTgbn=1"))["dtResult"][0];
         }
 
-        [Fact]
-        public void RaiseFee_SetInterval_SplitPayment()
+        /// <summary>Hub requests are not HTTP, so the screen settles before they end: waits for the page's indicator to go.</summary>
+        internal static void WaitHub(AppRun run)
         {
-            string code = AppRun.CreateCustomer("01055550151", "분할상사", extra: "&sEtc1=" + Uri.EscapeDataString("분할"));
-            string seq = InsertOrder(code, "분할상사", "01055550151", 20000);
-            using var run = new AppRun("01055550151", code);
+            for (int i = 0; i < 100 && run.Device.ReadScreen().Contains("[진행 중]"); i++)
+                System.Threading.Thread.Sleep(100);
+        }
+
+        [Fact]
+        public void RaiseFee_SetDelayInterval_SplitPayment()
+        {
+            const string tel = "01055550151";
+            string code = AppRun.CreateCustomer(tel, "분할상사", extra: "&sEtc1=" + Uri.EscapeDataString("분할"));
+            string seq = InsertOrder(code, "분할상사", tel, 20000);
+            using var run = new AppRun(tel, code);
             if (AppRun.InMaintenanceWindow)
             {
                 run.Expect("서버점검 시간입니다.");
@@ -45,24 +54,48 @@ namespace DraviTix.Tests
             run.Expect("(DashBoard)");
             run.Device.OpenUri($"dravitix://quick?order={seq}");
             run.Expect("기사님을 찾고 있습니다.");
-            Console.WriteLine(run.Device.ReadScreen());
+
+            // Raising the fee of the dispatching order goes to the server stand-in.
             run.Device.Tap("요금 변경");
             run.Device.Type("20,000", "25,000");
             run.Device.Tap("적용하기");
-            Console.WriteLine(Order(seq).Value<double>("전체금액"));
+            WaitHub(run);
+            Assert.Equal(25000, Order(seq).Value<double>("전체금액"));
+
+            // The interval picked is what the server answers afterwards.
             run.Device.Tap("변경");
-            Console.WriteLine(run.Device.Select("5분"));
+            run.Device.Select("5분");
+            run.Expect("5분마다 지연알림");
+
+            // The call centre's delay warning shows the run-delay card with the new fee; its
+            // re-request adds one fee step.
             AppRun.Call(HttpMethod.Post, $"/callcenter/order/{seq}/delay");
-            Console.WriteLine(run.Device.Run("wait 1"));
-            Console.WriteLine(run.Device.Tap("재요청"));
-            Console.WriteLine(Order(seq).Value<double>("전체금액"));
+            run.Expect("25,000원으로 배차중");
+            run.Device.Tap("재요청");
+            WaitHub(run);
+            Assert.Equal(27000, Order(seq).Value<double>("전체금액"));
+
+            // Once a rider runs it, lowering the fee is refused.
             AppRun.Call(HttpMethod.Post, $"/callcenter/order/{seq}/dispatch");
-            Console.WriteLine(run.Device.Run("wait 1"));
-            Console.WriteLine(run.Device.Tap("분할요청"));
-            Console.WriteLine(run.Device.Type("슬라이더", "15000"));
-            Console.WriteLine(run.Device.Tap("변경하기"));
-            Console.WriteLine(run.Device.Answer("예"));
-            Console.WriteLine(AppRun.Call(HttpMethod.Get, "/callcenter/orders"));
+            run.Expect("분할요청");
+            run.Device.Tap("오더수정");
+            run.Expect("(OrderEdit)");
+            run.Device.Tap("25");
+            run.Device.Type("27,000", "26,000");
+            run.Device.Tap("적용하기");
+            Assert.Contains("운행중인 오더의 요금은 하향조정이 불가합니다.", run.Device.ToastLog);
+            run.Device.Back();
+            run.Device.Back();
+
+            // A split leaves the credit part on the order and the cash part on a new one.
+            run.Device.Tap("분할요청");
+            run.Device.Type("슬라이더", "15000");
+            run.Device.Tap("변경하기");
+            run.Device.Answer("예");
+            Assert.Contains("분할결제로 변경되었습니다.", run.Device.ToastLog);
+            var parts = JArray.Parse(AppRun.Call(HttpMethod.Get, "/callcenter/orders")).Where(o => (string)o["tel"] == tel)
+                .Select(o => (double)o["fee"]).OrderBy(f => f);
+            Assert.Equal(new double[] { 12000, 15000 }, parts);
         }
     }
 }

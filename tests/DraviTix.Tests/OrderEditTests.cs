@@ -1,0 +1,67 @@
+using System;
+using System.Net.Http;
+using Xunit;
+
+namespace DraviTix.Tests
+{
+    /// <summary>Issue 16: editing an order from OrderTrack.</summary>
+    public class OrderEditTests
+    {
+        [Fact]
+        public void EditReservation_ChangeRunningFee_NoEditWhenFinished()
+        {
+            const string tel = "01055550161";
+            string code = AppRun.CreateCustomer(tel, "수정상사");
+            string rsv = DateTime.Now.AddDays(1).ToString("yyyy-MM-dd") + " 14:00";
+            string reserved = FeeChangeTests.InsertOrder(code, "수정상사", tel, 20000, "90", "3", rsv);
+            string running = FeeChangeTests.InsertOrder(code, "수정상사", tel, 18000);
+            using var run = new AppRun(tel, code);
+            if (AppRun.InMaintenanceWindow)
+            {
+                run.Expect("서버점검 시간입니다.");
+                return;
+            }
+            run.Expect("(DashBoard)");
+
+            // A reservation: the swapped route and a new memo are stored and shown.
+            run.Device.OpenUri($"dravitix://quick?order={reserved}");
+            run.Expect("픽업 예정입니다.");
+            run.Device.Tap("오더수정");
+            run.Expect("(OrderEdit)");
+            run.Device.Tap("출발지 ⇅ 도착지");
+            run.Device.Tap("22");
+            run.Device.Type("조심히", "경비실에 맡겨주세요");
+            run.Device.Tap("적용");
+            run.Device.Tap("수정요청");
+            run.Device.Tap("확인");
+            string screen = run.Expect("(OrderTrack)");
+            Assert.Contains("오더정보가 수정되었습니다.", run.Device.ToastLog);
+            Assert.True(screen.IndexOf("강남구 대치동") < screen.IndexOf("강남구 역삼동"), screen);
+            var order = FeeChangeTests.Order(reserved);
+            Assert.EndsWith("역삼동", (string)order["도착지동명"]);
+            Assert.Contains("경비실에 맡겨주세요", (string)order["메모"]);
+
+            // A running order: only the fee changes, through the hub.
+            run.Device.OpenUri($"dravitix://quick?order={running}");
+            run.Expect("기사님을 찾고 있습니다.");
+            AppRun.Call(HttpMethod.Post, $"/callcenter/order/{running}/dispatch");
+            run.Expect("기사님 연락");
+            run.Device.Tap("오더수정");
+            run.Expect("(OrderEdit)");
+            run.Device.Tap("25");
+            run.Device.Type("18,000", "21,000");
+            run.Device.Tap("적용하기");
+            run.Device.Tap("수정요청");
+            run.Expect("(OrderTrack)");
+            Assert.Contains("요금이 변경되었습니다.", run.Device.ToastLog);
+            Assert.Contains($"[hub] SR_Req_Order_ChangeFee_Cust({running})", AppRun.ServerLog.ToString());
+            Assert.Equal(21000, FeeChangeTests.Order(running).Value<double>("전체금액"));
+
+            // Finished: its page no longer offers the edit.
+            run.Device.Back();
+            AppRun.Call(HttpMethod.Post, $"/callcenter/order/{running}/finish");
+            run.Device.OpenUri($"dravitix://quick?order={running}");
+            Assert.DoesNotContain("오더수정", run.Expect("배송이 완료되었습니다!"));
+        }
+    }
+}
