@@ -35,8 +35,6 @@ namespace DraviTix
         public ICommand RefreshCommand { get; private set; }
         public OrderUsed()
         {
-            InitializeComponent();
-
             Appearing += OrderUsedPage_Appearing;
 
             RefreshCommand = new Command(async () =>
@@ -44,6 +42,10 @@ namespace DraviTix
                 await RequestOrderToday();
                 myRefreshView.IsRefreshing = false;
             });
+
+            InitializeComponent();
+            cvOrderTodayList.ItemTemplate = new DataTemplate(CreateOrderItemView);
+            cvOrderCalcList.ItemTemplate = new DataTemplate(LoadDataTemplate);
 
             pkDuration.ItemsSource = new string[] { "오늘", "1일전", "1주일", "1개월", "이번달", "저번달" };
             pkDuration.SelectedIndex = 0;

@@ -96,4 +96,39 @@ namespace DraviTix.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => throw new NotSupportedException();
     }
+
+    /// <summary>
+    /// The order state code as its name (CodeExtensions.CodeToOrderState), e.g. "30" as "완료".
+    /// </summary>
+    public class OrderStateConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture) => (value as string).CodeToOrderState();
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => throw new NotSupportedException();
+    }
+
+    /// <summary>
+    /// The last part of a packed dong ("급송/역삼동" as "역삼동", TextExtensions.ToSingleDong).
+    /// </summary>
+    public class SingleDongConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture) => (value as string).ToSingleDong();
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => throw new NotSupportedException();
+    }
+
+    /// <summary>
+    /// A place of the order history: values (place, dong); the place name, else its single dong.
+    /// </summary>
+    public class MultiUsedDongConverter : IMultiValueConverter
+    {
+        public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
+        {
+            string place = values?.ElementAtOrDefault(0) as string;
+            string dong = values?.ElementAtOrDefault(1) as string;
+            return string.IsNullOrWhiteSpace(place) ? dong.ToSingleDong() : place;
+        }
+
+        public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture) => throw new NotSupportedException();
+    }
 }
