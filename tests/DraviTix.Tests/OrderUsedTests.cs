@@ -13,9 +13,9 @@ namespace DraviTix.Tests
     public class OrderUsedTests
     {
         /// <summary>Registers an order of the customer on the server stand-in as the app's order registration does.</summary>
-        static string InsertOrder(string custCode, string tel, string status, int fee, string destName, string destDong)
+        static string InsertOrder(string custCode, string tel, string status, int fee, string destName, string destDong, string dept = "")
         {
-            DataTable dt = MySynetec.CreateSaveOrderPureTable(int.Parse(custCode), "이력상사", tel, "", "", 0, "이력상사", tel, "", "",
+            DataTable dt = MySynetec.CreateSaveOrderPureTable(int.Parse(custCode), "이력상사", tel, dept, "", 0, "이력상사", tel, "", "",
                 "서울특별시", "강남구", "역삼동", "", 45733000, 13500000, "역삼동 1", 0, destName, "0212345678", "", "",
                 "서울특별시", "서초구", destDong, "", 45720000, 13490000, destDong + " 2", "N", fee, 0, 0, 0, fee, sNewStatus: status);
             return JObject.Parse(AppRun.Call(HttpMethod.Post, "/Synetec/Order/RcptState/InsertOrderTodayByPureTable", JsonConvert.SerializeObject(dt))).Value<string>("sMessage");
@@ -81,6 +81,34 @@ namespace DraviTix.Tests
             run.Device.Run("type 6 " + DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"));
             run.Device.Tap("조회");
             Assert.Contains("시작날짜는 종료날짜보다 이전이어야 합니다.", run.Device.ToastLog);
+        }
+
+        [Fact]
+        public void CompanyMember_History_ByDepartment_UsesTheCompanyRows()
+        {
+            string code = AppRun.CreateCustomer("01055551702", "이력그룹");
+            AppRun.Call(HttpMethod.Post, "/callcenter/company", "{\"code\":5701,\"name\":\"이력그룹\"}");
+            AppRun.Call(HttpMethod.Post, $"/callcenter/customer/{code}", "{\"거래처번호\":5701,\"부서명\":\"영업부\"}");
+            foreach (string seq in new[] { InsertOrder(code, "01055551702", "20", 15000, "", "서초동", "영업부"), InsertOrder(code, "01055551702", "20", 9000, "", "반포동", "총무부") })
+            {
+                AppRun.Call(HttpMethod.Post, $"/callcenter/order/{seq}/dispatch");
+                AppRun.Call(HttpMethod.Post, $"/callcenter/order/{seq}/finish");
+            }
+            using var run = new AppRun("01055551702", code);
+            if (AppRun.InMaintenanceWindow)
+            {
+                run.Expect("서버점검 시간입니다.");
+                return;
+            }
+            run.Device.Run("flyout");
+            run.Device.Tap("주문 관리");
+            Assert.Contains("[선택] 영업부", run.Device.Tap("이용 내역"));
+            // The company row names the destination by its dong when it has no place name.
+            string screen = run.Device.Tap("조회");
+            Assert.Contains("[항목] " + DateTime.Today.ToString("yyyy-MM-dd") + " / 영업부 / 이력상사 / > / 서초동 / 15,000원", screen);
+            Assert.DoesNotContain("반포동", screen);
+            run.Device.Pick("영업부", 0);
+            Assert.Contains("24,000원", run.Device.Tap("조회"));
         }
     }
 }
