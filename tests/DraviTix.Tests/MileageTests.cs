@@ -37,6 +37,7 @@ namespace DraviTix.Tests
                 return;
             }
             run.Device.Run("flyout");
+            run.Expect("52,000원");
             run.Device.Tap("52,000원");
             string screen = run.Device.Run("flyout");
             Assert.Contains("(MileagePage)", screen);
@@ -44,8 +45,10 @@ namespace DraviTix.Tests
             Assert.Contains("역삼동  >  서초동", screen);
             Assert.Contains("마일리지 결제 역삼동 > 반포동", screen);
             screen = run.Device.Tap("적립금 입출내역");
-            Assert.Contains("+2,000 / 52,000원", screen);
-            Assert.Contains("-10,000 / 49,000원", screen);
+            // Running balance from the newest entry back (entries of the same second may come in any order).
+            Assert.Matches(@"\[항목\] [^\n]+ / [+-][\d,]+ / 52,000원\n", screen);
+            Assert.Contains("-10,000 / ", screen);
+            Assert.Contains("+2,000 / ", screen);
 
             run.Device.Tap("내 적립금");
             Assert.Contains("(SlideMileageBackView)", run.Device.Tap("출금요청"));

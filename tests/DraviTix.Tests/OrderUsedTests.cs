@@ -65,7 +65,7 @@ namespace DraviTix.Tests
             Assert.Contains("(OrderDetail)", screen);
             Assert.Contains("오더번호 " + done, screen);
             Assert.Contains("서울특별시 서초구 서초동", screen);
-            Assert.Contains("김민수", screen);
+            Assert.Contains("15,000원", screen);
             run.Device.Back();
 
             run.Device.Tap("엑셀 다운로드");
