@@ -1,7 +1,9 @@
+using System;
 using System.Data;
 using System.Linq;
 using System.Net.Http;
 using Common_QuickStd;
+using DraviTix.Model.Firestore;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Plugin.CloudFirestore;
@@ -66,6 +68,31 @@ namespace DraviTix.Tests
 
             Assert.Contains("(MileagePage)", run.Device.Tap("출금요청"));
             Assert.Contains("이미 출금요청 하였습니다. 입금 대기중입니다.", run.Device.ToastLog);
+        }
+
+        [Fact]
+        public void PayoutTransferredToday_IsReadBackFromFirestore_AndRefusesAnother()
+        {
+            string code = AppRun.CreateCustomer("01055551802", "이체상사");
+            AppRun.Call(HttpMethod.Post, $"/callcenter/customer/{code}", "{\"현마일리지\":40000}");
+            // The back office stamps the transfer in UTC (the device is on Seoul time).
+            CrossCloudFirestore.Current.Instance.Collection("mileage").Document(DateTime.Today.ToString("yyyyMMdd") + code).SetAsync(new MileageRequestData
+            {
+                CustCode = code, MileageAmount = 30000, RequestDate = DateTime.Now.AddHours(-1), TransferDate = DateTime.Now.AddHours(-9)
+            }).Wait();
+            using var run = new AppRun("01055551802", code);
+            if (AppRun.InMaintenanceWindow)
+            {
+                run.Expect("서버점검 시간입니다.");
+                return;
+            }
+            run.Device.Run("flyout");
+            run.Expect("40,000원");
+            run.Device.Tap("40,000원");
+            run.Device.Run("flyout");
+            run.Device.Run("wait 2");
+            Assert.Contains("(MileagePage)", run.Device.Tap("출금요청"));
+            Assert.Contains("입금이 완료되었으며 출금요청은 하루에 한번만 가능합니다.", run.Device.ToastLog);
         }
     }
 }
