@@ -30,7 +30,7 @@ namespace Android.StandIn
             public object Item;
         }
 
-        /// <summary>An open dialog (alert, action sheet, system dialog): buttons and what each answer does.</summary>
+        /// <summary>An open dialog (alert, action sheet, prompt, system dialog): buttons and what each answer does.</summary>
         sealed class Dialog
         {
             public string Title;
@@ -38,6 +38,7 @@ namespace Android.StandIn
             public string[] Buttons;
             public Action<int> Answer;
             public Action Cancel;
+            public string Input;
         }
 
         readonly AndroidDevice device;
@@ -46,6 +47,7 @@ namespace Android.StandIn
         readonly List<ToastShownEventArgs> snackBars = new List<ToastShownEventArgs>();
         readonly ConditionalWeakTable<Element, object> prepared = new ConditionalWeakTable<Element, object>();
         readonly ConditionalWeakTable<object, Dictionary<object, View>> itemViews = new ConditionalWeakTable<object, Dictionary<object, View>>();
+        readonly ConditionalWeakTable<ItemsView, object> itemSources = new ConditionalWeakTable<ItemsView, object>();
         List<Line> lines = new List<Line>();
         List<Line> printed = new List<Line>();
         Xamarin.Forms.Application app;
@@ -76,6 +78,13 @@ namespace Android.StandIn
                 var buttons = (a.Buttons ?? Enumerable.Empty<string>()).Concat(new[] { a.Destruction, a.Cancel }).Where(b => b != null).ToArray();
                 Open(new Dialog { Title = a.Title, Buttons = buttons, Answer = i => a.SetResult(buttons[i]), Cancel = () => a.SetResult(a.Cancel) });
             });
+            MessagingCenter.Subscribe<Page, PromptArguments>(this, Page.PromptSignalName, (page, a) =>
+            {
+                var prompt = new Dialog { Title = a.Title, Message = a.Message + "\n[입력] (" + a.Placeholder + ")", Buttons = new[] { a.Cancel, a.Accept } };
+                prompt.Answer = i => a.SetResult(i == 1 ? prompt.Input ?? "" : null);
+                prompt.Cancel = () => a.SetResult(null);
+                Open(prompt);
+            });
             ToastExtensions.ToastShown += OnToastShown;
             Sync();
         }
@@ -97,6 +106,7 @@ namespace Android.StandIn
             ToastExtensions.ToastShown -= OnToastShown;
             MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
+            MessagingCenter.Unsubscribe<Page, PromptArguments>(this, Page.PromptSignalName);
             PopupNavigation.Instance.PopAllAsync(false);
             if (Xamarin.Forms.Application.Current == app)
                 Xamarin.Forms.Application.Current = null;
@@ -456,6 +466,12 @@ namespace Android.StandIn
             var source = itemsView.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
             if (itemsView is GroupableItemsView groupable && groupable.IsGrouped)
                 source = source.SelectMany(g => (g as IEnumerable)?.Cast<object>() ?? new[] { g }).ToList();
+            // A new ItemsSource gets new views from the template, as a new adapter does.
+            if (!itemSources.TryGetValue(itemsView, out var shownSource) || shownSource != itemsView.ItemsSource)
+            {
+                itemViews.Remove(itemsView);
+                itemSources.AddOrUpdate(itemsView, itemsView.ItemsSource);
+            }
             var views = itemViews.GetOrCreateValue(itemsView);
             foreach (var gone in views.Keys.Except(source).ToList())
                 views.Remove(gone);
@@ -600,7 +616,7 @@ namespace Android.StandIn
         {
             var verb = words[0].ToLowerInvariant();
             if (verb == "answer")
-                return Answer(words.Count > 1 ? words[1] : "1");
+                return Answer(words.Count > 1 ? words[1] : "1", words.Count > 2 ? string.Join(" ", words.Skip(2)) : null);
             if (verb == "flyout")
             {
                 if (!(mainPage is Shell shell))
@@ -691,7 +707,7 @@ namespace Android.StandIn
             }
         }
 
-        string Answer(string button)
+        string Answer(string button, string input)
         {
             Dialog dialog;
             lock (dialogs)
@@ -703,6 +719,7 @@ namespace Android.StandIn
                 return "그런 버튼이 없습니다: " + button;
             lock (dialogs)
                 dialogs.Remove(dialog);
+            dialog.Input = input;
             dialog.Answer(index);
             return null;
         }

@@ -78,10 +78,11 @@ namespace DraviTix.Server
                         return Answer(null, -1, "카드정보 인증 및 빌링키 발급에 실패하였습니다. (결제 미승인)");
                     }
                     string number = form["card_number"].ToString().Replace("-", "");
+                    // Kept masked as the app compares it (duplicate check, recovery by the last 4 digits): 8 digits, ****, 4 digits.
                     var card = new Dictionary<string, object>
                     {
                         ["customer_uid"] = uid, ["card_name"] = "테스트카드",
-                        ["card_number"] = number.Length >= 8 ? number.Substring(0, 4) + "-" + number.Substring(4, 2) + "**-****-" + number.Substring(number.Length - 4) : number,
+                        ["card_number"] = number.Length == 16 ? number.Substring(0, 8) + "****" + number.Substring(12) : number,
                         ["customer_name"] = form["customer_name"].FirstOrDefault(), ["customer_postcode"] = form["customer_postcode"].FirstOrDefault()
                     };
                     cards[uid] = card;
