@@ -1,9 +1,12 @@
 // Stand-in for Plugin.CloudFirestore (CrossCloudFirestore, collections, documents, queries, MapTo): an in-memory
-// document store of this process: collection -> document id -> fields named by [MapTo] (else the property name).
+// document store of this process: collection -> document id -> fields named by [MapTo] (else the property name),
+// first filled from firestore.json beside the app (the notices the app reads).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.Json;
 using System.Threading.Tasks;
 using Plugin.CloudFirestore.Attributes;
 
@@ -42,6 +45,32 @@ namespace Plugin.CloudFirestore
     public class FirebaseFirestore
     {
         internal readonly Dictionary<string, Dictionary<string, Dictionary<string, object>>> Collections = new Dictionary<string, Dictionary<string, Dictionary<string, object>>>();
+
+        /// <summary>Loads firestore.json (collection -> document id -> fields; ISO 8601 strings are timestamps) when present.</summary>
+        public FirebaseFirestore()
+        {
+            var path = Path.Combine(AppContext.BaseDirectory, "firestore.json");
+            if (!File.Exists(path))
+                return;
+            foreach (var coll in JsonDocument.Parse(File.ReadAllText(path)).RootElement.EnumerateObject())
+                Collections[coll.Name] = coll.Value.EnumerateObject().ToDictionary(d => d.Name, d => d.Value.EnumerateObject().ToDictionary(f => f.Name, f => Value(f.Value)));
+        }
+
+        static object Value(JsonElement e)
+        {
+            switch (e.ValueKind)
+            {
+                case JsonValueKind.String:
+                    return e.TryGetDateTime(out var time) ? time : e.GetString();
+                case JsonValueKind.Number:
+                    return e.TryGetInt64(out var number) ? number : e.GetDouble();
+                case JsonValueKind.True:
+                case JsonValueKind.False:
+                    return e.GetBoolean();
+                default:
+                    return null;
+            }
+        }
 
         public CollectionReference Collection(string collectionPath)
         {
@@ -90,7 +119,7 @@ namespace Plugin.CloudFirestore
             IEnumerable<DocumentSnapshot> docs;
             lock (Store.Collections)
                 docs = Store.Collections.TryGetValue(Path, out var coll)
-                    ? coll.Select(p => new DocumentSnapshot(p.Key, new Dictionary<string, object>(p.Value))).ToList()
+                    ? coll.Select(p => new DocumentSnapshot(p.Key, p.Value)).ToList()
                     : new List<DocumentSnapshot>();
             foreach (var step in steps)
                 docs = step(docs);
@@ -162,22 +191,20 @@ namespace Plugin.CloudFirestore
         }
     }
 
-    /// <summary>A read copy of one document.</summary>
-    public class DocumentSnapshot
+    /// <summary>A read copy of one document; the page reads it as a dictionary of its fields.</summary>
+    public class DocumentSnapshot : Dictionary<string, object>
     {
         internal DocumentSnapshot(string id, IDictionary<string, object> data)
+            : base(data)
         {
             Id = id;
-            Data = data;
         }
 
         public string Id { get; }
 
-        public IDictionary<string, object> Data { get; }
+        public IDictionary<string, object> Data => this;
 
         /// <summary>The value of a field, or null when the document lacks it.</summary>
-        public object this[string field] => Field(field);
-
         internal object Field(string field)
         {
             return Data.TryGetValue(field, out var value) ? value : null;
