@@ -461,17 +461,17 @@ namespace Android.StandIn
         /// <summary>Lists the items of a collection, each made from its template with the item as binding context.</summary>
         void WalkItems(ItemsView itemsView, StringBuilder sb, int depth, bool enabled, Action tap)
         {
-            if (itemsView is StructuredItemsView structured && structured.Header is View header)
-                Walk(header, sb, depth, enabled, tap, null, null);
-            var source = itemsView.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
-            if (itemsView is GroupableItemsView groupable && groupable.IsGrouped)
-                source = source.SelectMany(g => (g as IEnumerable)?.Cast<object>() ?? new[] { g }).ToList();
             // A new ItemsSource gets new views from the template, as a new adapter does.
             if (!itemSources.TryGetValue(itemsView, out var shownSource) || shownSource != itemsView.ItemsSource)
             {
                 itemViews.Remove(itemsView);
                 itemSources.AddOrUpdate(itemsView, itemsView.ItemsSource);
             }
+            if (itemsView is StructuredItemsView structured && structured.Header is View header)
+                Walk(header, sb, depth, enabled, tap, null, null);
+            var source = itemsView.ItemsSource?.Cast<object>().ToList() ?? new List<object>();
+            if (itemsView is GroupableItemsView groupable && groupable.IsGrouped)
+                source = source.SelectMany(g => (g as IEnumerable)?.Cast<object>() ?? new[] { g }).ToList();
             var views = itemViews.GetOrCreateValue(itemsView);
             foreach (var gone in views.Keys.Except(source).ToList())
                 views.Remove(gone);
