@@ -532,6 +532,23 @@ namespace Android.StandIn
                 device.OnCrash(e is System.Reflection.TargetInvocationException t ? t.InnerException : e);
             }
             prepared.Add(element, renderer ?? new object());
+            if (element is Page page)
+            {
+                // As the page's renderers would: every ScrollView of the page, shown or not, answers its scroll requests.
+                void Hook(Element e)
+                {
+                    if (e is ScrollView scroll)
+                    {
+                        var controller = (IScrollViewController)scroll;
+                        controller.ScrollToRequested += (s, args) => controller.SendScrollFinished();
+                        controller.SendScrollFinished();
+                    }
+                    foreach (var child in ((IElementController)e).LogicalChildren.ToList())
+                        Hook(child);
+                }
+                Hook(page);
+                page.DescendantAdded += (s, e) => Hook(e.Element);
+            }
             ((IVisualElementController)element).FocusChangeRequested += (s, e) =>
             {
                 Focus(e.Focus ? element : null);
