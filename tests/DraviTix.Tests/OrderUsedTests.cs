@@ -13,11 +13,11 @@ namespace DraviTix.Tests
     public class OrderUsedTests
     {
         /// <summary>Registers an order of the customer on the server stand-in as the app's order registration does.</summary>
-        static string InsertOrder(string custCode, string tel, string status, int fee, string destName, string destDong, string dept = "")
+        static string InsertOrder(string custCode, string tel, string status, int fee, string destName, string destDong, string dept = "", int rider = 0)
         {
             DataTable dt = MySynetec.CreateSaveOrderPureTable(int.Parse(custCode), "이력상사", tel, dept, "", 0, "이력상사", tel, "", "",
                 "서울특별시", "강남구", "역삼동", "", 45733000, 13500000, "역삼동 1", 0, destName, "0212345678", "", "",
-                "서울특별시", "서초구", destDong, "", 45720000, 13490000, destDong + " 2", "N", fee, 0, 0, 0, fee, sNewStatus: status);
+                "서울특별시", "서초구", destDong, "", 45720000, 13490000, destDong + " 2", "N", fee, 0, 0, 0, fee, sNewStatus: status, nRiderCode: rider);
             return JObject.Parse(AppRun.Call(HttpMethod.Post, "/Synetec/Order/RcptState/InsertOrderTodayByPureTable", JsonConvert.SerializeObject(dt))).Value<string>("sMessage");
         }
 
@@ -27,7 +27,8 @@ namespace DraviTix.Tests
             string code = AppRun.CreateCustomer("01055551701", "이력상사");
             string done = InsertOrder(code, "01055551701", "20", 15000, "서초상회", "서초동");
             string cancelled = InsertOrder(code, "01055551701", "20", 12000, "반포상회", "반포동");
-            InsertOrder(code, "01055551701", "90", 18000, "양재상회", "양재동");
+            // A reservation the call centre has already given to a rider.
+            InsertOrder(code, "01055551701", "90", 18000, "양재상회", "양재동", rider: 1001);
             AppRun.Call(HttpMethod.Post, $"/callcenter/order/{done}/dispatch");
             AppRun.Call(HttpMethod.Post, $"/callcenter/order/{done}/finish");
             AppRun.Call(HttpMethod.Post, $"/callcenter/order/{cancelled}/cancel");
@@ -54,6 +55,8 @@ namespace DraviTix.Tests
             run.Device.Run("tap 5");
             Assert.Contains("(OrderTrack)", run.Device.Tap("서초동 2"));
             run.Device.Back();
+            Assert.Contains("예약배차가 완료되어 오더수정 및 취소가 불가능합니다.", run.Device.Tap("양재동 2"));
+            Assert.Contains("(OrderUsed)", run.Device.Answer("닫기"));
 
             run.Device.Tap("이용 내역");
             run.Device.Pick("오늘", 2);
