@@ -41,6 +41,12 @@ namespace DraviTix.Tests
             device.Run("type 10 " + tel);
             device.Tap("추가");
             Assert.Contains("주소 정보가 입력되지 않았습니다.", device.ToastLog);
+            device.Tap("변경");
+            device.Type("지번 또는 건물번호 포함된 주소입력", "테헤란로");
+            device.Tap("검색");
+            run.Expect("지번 또는 건물번호 포함된 주소를 입력해주세요.");
+            device.Answer("확인");
+            device.Back();
             AddressAndAdd(run, "테헤란로 152", "서울 강남구 테헤란로 152");
             Assert.Contains("본인 전화번호로 저장할 수 없습니다.", device.ToastLog);
             device.Run("type 10 01012340001");
