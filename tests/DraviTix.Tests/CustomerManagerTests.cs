@@ -89,5 +89,25 @@ namespace DraviTix.Tests
             Assert.DoesNotContain("다라물산", list);
             Assert.Contains("가나상사본점", list);
         }
+    
+        [Fact]
+        public void Guest_IsAskedToLogIn_ForSavedCustomersAndCards()
+        {
+            using var run = new AppRun("01077190002");
+            if (AppRun.InMaintenanceWindow)
+            {
+                run.Expect("서버점검 시간입니다.");
+                return;
+            }
+            run.Device.Run("flyout");
+            run.Device.Tap("거래처 관리");
+            run.Expect("로그인이 필요한 서비스 입니다.");
+            Assert.DoesNotContain("[버튼] 추가", run.Device.ReadScreen());
+            run.Device.Run("flyout");
+            run.Device.Tap("결제수단 관리");
+            run.Expect("로그인이 필요한 서비스 입니다.");
+            run.Device.Tap("카드 추가");
+            Assert.Contains("로그인이 필요합니다.", run.Device.ToastLog);
+        }
     }
 }
