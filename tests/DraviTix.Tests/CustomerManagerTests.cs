@@ -41,6 +41,12 @@ namespace DraviTix.Tests
             device.Run("type 10 " + tel);
             device.Tap("추가");
             Assert.Contains("주소 정보가 입력되지 않았습니다.", device.ToastLog);
+            device.Tap("변경");
+            device.Type("지번 또는 건물번호 포함된 주소입력", "테헤란로");
+            device.Tap("검색");
+            run.Expect("지번 또는 건물번호 포함된 주소를 입력해주세요.");
+            device.Answer("확인");
+            device.Back();
             AddressAndAdd(run, "테헤란로 152", "서울 강남구 테헤란로 152");
             Assert.Contains("본인 전화번호로 저장할 수 없습니다.", device.ToastLog);
             device.Run("type 10 01012340001");
@@ -82,6 +88,26 @@ namespace DraviTix.Tests
             list = AppRun.Call(HttpMethod.Get, StartDest + code);
             Assert.DoesNotContain("다라물산", list);
             Assert.Contains("가나상사본점", list);
+        }
+    
+        [Fact]
+        public void Guest_IsAskedToLogIn_ForSavedCustomersAndCards()
+        {
+            using var run = new AppRun("01077190002");
+            if (AppRun.InMaintenanceWindow)
+            {
+                run.Expect("서버점검 시간입니다.");
+                return;
+            }
+            run.Device.Run("flyout");
+            run.Device.Tap("거래처 관리");
+            run.Expect("로그인이 필요한 서비스 입니다.");
+            Assert.DoesNotContain("[버튼] 추가", run.Device.ReadScreen());
+            run.Device.Run("flyout");
+            run.Device.Tap("결제수단 관리");
+            run.Expect("로그인이 필요한 서비스 입니다.");
+            run.Device.Tap("카드 추가");
+            Assert.Contains("로그인이 필요합니다.", run.Device.ToastLog);
         }
     }
 }
