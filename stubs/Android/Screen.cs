@@ -550,10 +550,14 @@ namespace Android.StandIn
                         controller.ScrollToRequested += (s, args) => controller.SendScrollFinished();
                         controller.SendScrollFinished();
                     }
-                    foreach (var child in ((IElementController)e).LogicalChildren.ToList())
-                        Hook(child);
                 }
-                Hook(page);
+                void HookAll(Element e)
+                {
+                    Hook(e);
+                    foreach (var child in ((IElementController)e).LogicalChildren.ToList())
+                        HookAll(child);
+                }
+                HookAll(page);
                 page.DescendantAdded += (s, e) => Hook(e.Element);
             }
             ((IVisualElementController)element).FocusChangeRequested += (s, e) =>

@@ -51,6 +51,9 @@ namespace DraviTix.Server
                     ctx.Response.StatusCode = 401;
                     return;
                 }
+                // A network's latency: on loopback an answer could otherwise be read before the app's
+                // await, running its continuation inline, which no device sees.
+                await Task.Delay(10);
                 await next();
             });
 
