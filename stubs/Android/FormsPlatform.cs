@@ -333,7 +333,7 @@ namespace Xamarin.Forms.Platform.Android
 
         protected override void EnableTimer()
         {
-            timer = new Timer(_ => AndroidDevice.Current.Ui.Post(() => SendSignals(), timer: true), null, 16, 16);
+            timer = new Timer(_ => AndroidDevice.Current.Ui?.Post(() => SendSignals(), timer: true), null, 16, 16);
         }
 
         protected override void DisableTimer()

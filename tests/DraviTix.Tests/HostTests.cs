@@ -24,7 +24,8 @@ namespace DraviTix.Tests
                 run.Expect("서버점검 시간입니다.");
                 return;
             }
-            run.Expect("(DashBoard)");
+            run.Expect("역삼동 → 대치동");
+            run.Device.WaitIdle();
             double mileage = AppShell.Instance.VM.Mileage;
             run.Device.Run($"push sTitle=배차 \"sBody=기사님이 배정되었습니다\" sOrderGroup={first} sMileage=1000 sInsertKey=7");
             Assert.Equal(mileage - 1000, AppShell.Instance.VM.Mileage);

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Android.StandIn;
@@ -113,6 +114,23 @@ namespace DraviTix.Tests
             Assert.Contains("이전버튼 한번 더 누르시면 종료됩니다.", run.Device.ToastLog);
             run.Device.Back();
             Assert.True(run.Device.Finished.WaitOne(TimeSpan.FromSeconds(10)));
+        }
+
+        [Fact]
+        public void GuestOnTheBlockList_CannotLogIn()
+        {
+            AppRun.CreateCustomer("01055550005", "차단확인"); // starts the server stand-in
+            AppRun.Call(HttpMethod.Post, "/Synetec/CustomerMng/CustomerMng/SaveSubInfo?nCustCode=95385669&nTernNum=0&sCustName=x&sChargeTelNo=01055550004&sDeptName=&sChargeName=");
+            using var run = new AppRun("01055550004");
+            if (AppRun.InMaintenanceWindow)
+            {
+                run.Expect("서버점검 시간입니다.");
+                return;
+            }
+            run.Expect("(DashBoard)");
+            run.Device.Run("flyout");
+            run.Device.Tap("로그인");
+            run.Expect("죄송합니다. 로그인이 불가합니다.");
         }
 
         [Fact]
