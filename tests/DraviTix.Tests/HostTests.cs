@@ -25,6 +25,7 @@ namespace DraviTix.Tests
                 return;
             }
             run.Expect("역삼동 → 대치동");
+            Assert.False(string.IsNullOrEmpty(Xamarin.Essentials.Preferences.Get("fcm_token", null)));
             run.Device.WaitIdle();
             double mileage = AppShell.Instance.VM.Mileage;
             run.Device.Run($"push sTitle=배차 \"sBody=기사님이 배정되었습니다\" sOrderGroup={first} sMileage=1000 sInsertKey=7");
@@ -35,6 +36,10 @@ namespace DraviTix.Tests
 
             run.Device.OpenUri($"dravitix://quick?order={second}");
             run.Expect("서울특별시 강남구 삼성동");
+            Assert.DoesNotContain("대치동", run.Device.ReadScreen());
+            run.Device.Run($"push sTitle=지연 \"sBody=배차가 지연되고 있습니다\" \"sOrderGroup={first}/@/{second}\"");
+            run.Device.Run("notification 1");
+            Assert.Contains("서울특별시 강남구 삼성동", run.Device.ReadScreen());
             Assert.DoesNotContain("대치동", run.Device.ReadScreen());
 
             var review = (StoreReviewImplementation)CrossStoreReview.Current;
