@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Net.Http;
 using Common_QuickStd;
 using Newtonsoft.Json;
