@@ -136,7 +136,8 @@ namespace DraviTix.Tests
         [Fact]
         public void BuildBelowTheMinimum_ShowsTheUpdatePage()
         {
-            using var run = StartWith("01055550003", null, "\"minimum_build\": \"100\"", "\"minimum_build\": \"101\"");
+            string code = AppRun.CreateCustomer("01055550003", "버전상사");
+            using var run = StartWith("01055550003", code, "\"minimum_build\": \"100\"", "\"minimum_build\": \"101\"");
             if (AppRun.InMaintenanceWindow)
             {
                 run.Expect("서버점검 시간입니다.");
@@ -153,11 +154,13 @@ namespace DraviTix.Tests
         /// <summary>
         /// Starts the app as <see cref="AppRun"/> does, on the test settings with <paramref name="from"/> replaced by
         /// <paramref name="to"/> (Remote Config values are read at the start; the file is put back afterwards).
+        /// The server stand-in must be running (AppRun.CreateCustomer starts it), so that the file is this run's.
         /// </summary>
         static AppRun StartWith(string tel, string code, string from, string to)
         {
             string path = Path.Combine(AppContext.BaseDirectory, "settings.test.json");
             string text = File.ReadAllText(path);
+            Assert.Contains(AppRun.ServerUrl, text);
             Assert.Contains(from, text);
             File.WriteAllText(path, text.Replace(from, to));
             try
