@@ -75,7 +75,7 @@ namespace DraviTix.Tests
         {
             string code = AppRun.CreateCustomer("01055550002", "공지상사");
             using var run = StartWith("01055550002", code, "\"app_notice\": { \"title\": \"\", \"content\": \"\" }",
-                "\"app_notice\": { \"title\": \"\", \"content\": \"설 연휴 배송 안내\" }");
+                "\"app_notice\": { \"title\": \"\", \"content\": \"설 연휴 배송 안내\" }", "\"store_build\": \"100\"", "\"store_build\": \"101\"");
             if (AppRun.InMaintenanceWindow)
             {
                 run.Expect("서버점검 시간입니다.");
@@ -84,6 +84,8 @@ namespace DraviTix.Tests
             run.Expect("설 연휴 배송 안내");
             run.Device.Tap("오늘 그만보기");
             Assert.Equal(DateTime.Now.ToString("yyyy-MM-dd"), Xamarin.Essentials.Preferences.Get("ignore_date_notice", null));
+            run.Expect("업데이트 알림");
+            run.Device.Tap("닫기");
             run.Device.Run("flyout");
             run.Expect("공지상사");
             foreach (var (menu, page) in new[] { ("주문 관리", "(OrderUsed)"), ("거래처 관리", "(MyCustomerManager)"), ("결제수단 관리", "(PayManager)"),
@@ -152,17 +154,21 @@ namespace DraviTix.Tests
         }
 
         /// <summary>
-        /// Starts the app as <see cref="AppRun"/> does, on the test settings with <paramref name="from"/> replaced by
-        /// <paramref name="to"/> (Remote Config values are read at the start; the file is put back afterwards).
+        /// Starts the app as <see cref="AppRun"/> does, on the test settings with each text of <paramref name="fromTo"/>
+        /// replaced by the one after it (Remote Config values are read at the start; the file is put back afterwards).
         /// The server stand-in must be running (AppRun.CreateCustomer starts it), so that the file is this run's.
         /// </summary>
-        static AppRun StartWith(string tel, string code, string from, string to)
+        static AppRun StartWith(string tel, string code, params string[] fromTo)
         {
             string path = Path.Combine(AppContext.BaseDirectory, "settings.test.json");
-            string text = File.ReadAllText(path);
+            string text = File.ReadAllText(path), edited = text;
             Assert.Contains(AppRun.ServerUrl, text);
-            Assert.Contains(from, text);
-            File.WriteAllText(path, text.Replace(from, to));
+            for (int i = 0; i < fromTo.Length; i += 2)
+            {
+                Assert.Contains(fromTo[i], edited);
+                edited = edited.Replace(fromTo[i], fromTo[i + 1]);
+            }
+            File.WriteAllText(path, edited);
             try
             {
                 return new AppRun(tel, code);
