@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Net.Http;
 using Common_QuickStd;
 using Newtonsoft.Json;
@@ -24,7 +23,9 @@ namespace DraviTix.Tests
                 run.Expect("서버점검 시간입니다.");
                 return;
             }
-            run.Expect("(DashBoard)");
+            run.Expect("역삼동 → 대치동");
+            Assert.False(string.IsNullOrEmpty(Xamarin.Essentials.Preferences.Get("fcm_token", null)));
+            run.Device.WaitIdle();
             double mileage = AppShell.Instance.VM.Mileage;
             run.Device.Run($"push sTitle=배차 \"sBody=기사님이 배정되었습니다\" sOrderGroup={first} sMileage=1000 sInsertKey=7");
             Assert.Equal(mileage - 1000, AppShell.Instance.VM.Mileage);
@@ -34,6 +35,10 @@ namespace DraviTix.Tests
 
             run.Device.OpenUri($"dravitix://quick?order={second}");
             run.Expect("서울특별시 강남구 삼성동");
+            Assert.DoesNotContain("대치동", run.Device.ReadScreen());
+            run.Device.Run($"push sTitle=지연 \"sBody=배차가 지연되고 있습니다\" \"sOrderGroup={first}/@/{second}\"");
+            run.Device.Run("notification 1");
+            Assert.Contains("서울특별시 강남구 삼성동", run.Device.ReadScreen());
             Assert.DoesNotContain("대치동", run.Device.ReadScreen());
 
             var review = (StoreReviewImplementation)CrossStoreReview.Current;

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Android.StandIn;
@@ -74,7 +75,7 @@ namespace DraviTix.Tests
         {
             string code = AppRun.CreateCustomer("01055550002", "공지상사");
             using var run = StartWith("01055550002", code, "\"app_notice\": { \"title\": \"\", \"content\": \"\" }",
-                "\"app_notice\": { \"title\": \"\", \"content\": \"설 연휴 배송 안내\" }");
+                "\"app_notice\": { \"title\": \"\", \"content\": \"설 연휴 배송 안내\" }", "\"store_build\": \"100\"", "\"store_build\": \"101\"");
             if (AppRun.InMaintenanceWindow)
             {
                 run.Expect("서버점검 시간입니다.");
@@ -83,6 +84,8 @@ namespace DraviTix.Tests
             run.Expect("설 연휴 배송 안내");
             run.Device.Tap("오늘 그만보기");
             Assert.Equal(DateTime.Now.ToString("yyyy-MM-dd"), Xamarin.Essentials.Preferences.Get("ignore_date_notice", null));
+            run.Expect("업데이트 알림");
+            run.Device.Tap("닫기");
             run.Device.Run("flyout");
             run.Expect("공지상사");
             foreach (var (menu, page) in new[] { ("주문 관리", "(OrderUsed)"), ("거래처 관리", "(MyCustomerManager)"), ("결제수단 관리", "(PayManager)"),
@@ -116,9 +119,27 @@ namespace DraviTix.Tests
         }
 
         [Fact]
+        public void GuestOnTheBlockList_CannotLogIn()
+        {
+            AppRun.CreateCustomer("01055550005", "차단확인"); // starts the server stand-in
+            AppRun.Call(HttpMethod.Post, "/Synetec/CustomerMng/CustomerMng/SaveSubInfo?nCustCode=95385669&nTernNum=0&sCustName=x&sChargeTelNo=01055550004&sDeptName=&sChargeName=");
+            using var run = new AppRun("01055550004");
+            if (AppRun.InMaintenanceWindow)
+            {
+                run.Expect("서버점검 시간입니다.");
+                return;
+            }
+            run.Expect("(DashBoard)");
+            run.Device.Run("flyout");
+            run.Device.Tap("로그인");
+            run.Expect("죄송합니다. 로그인이 불가합니다.");
+        }
+
+        [Fact]
         public void BuildBelowTheMinimum_ShowsTheUpdatePage()
         {
-            using var run = StartWith("01055550003", null, "\"minimum_build\": \"100\"", "\"minimum_build\": \"101\"");
+            string code = AppRun.CreateCustomer("01055550003", "버전상사");
+            using var run = StartWith("01055550003", code, "\"minimum_build\": \"100\"", "\"minimum_build\": \"101\"");
             if (AppRun.InMaintenanceWindow)
             {
                 run.Expect("서버점검 시간입니다.");
@@ -133,15 +154,21 @@ namespace DraviTix.Tests
         }
 
         /// <summary>
-        /// Starts the app as <see cref="AppRun"/> does, on the test settings with <paramref name="from"/> replaced by
-        /// <paramref name="to"/> (Remote Config values are read at the start; the file is put back afterwards).
+        /// Starts the app as <see cref="AppRun"/> does, on the test settings with each text of <paramref name="fromTo"/>
+        /// replaced by the one after it (Remote Config values are read at the start; the file is put back afterwards).
+        /// The server stand-in must be running (AppRun.CreateCustomer starts it), so that the file is this run's.
         /// </summary>
-        static AppRun StartWith(string tel, string code, string from, string to)
+        static AppRun StartWith(string tel, string code, params string[] fromTo)
         {
             string path = Path.Combine(AppContext.BaseDirectory, "settings.test.json");
-            string text = File.ReadAllText(path);
-            Assert.Contains(from, text);
-            File.WriteAllText(path, text.Replace(from, to));
+            string text = File.ReadAllText(path), edited = text;
+            Assert.Contains(AppRun.ServerUrl, text);
+            for (int i = 0; i < fromTo.Length; i += 2)
+            {
+                Assert.Contains(fromTo[i], edited);
+                edited = edited.Replace(fromTo[i], fromTo[i + 1]);
+            }
+            File.WriteAllText(path, edited);
             try
             {
                 return new AppRun(tel, code);
