@@ -23,6 +23,8 @@ namespace DraviTix {
         /// </summary>
         private void SaveCustomerList() {
             if (!App.IsMember) return;
+            // The form resets (a new VM) right after this call, so the task reads the order's own VM.
+            var VM = this.VM;
             Task.Run(async () => {
                 // Pickup and drop-off are handled in sequence, each on its own flag; a failure in
                 // the pickup branch does not stop the drop-off branch from running.

@@ -38,7 +38,13 @@ namespace DraviTix.Tests
             File.WriteAllText(Path.Combine(data, "permissions.txt"), "android.permission.POST_NOTIFICATIONS=granted\n");
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
             if (telNumber != null)
+            {
                 Xamarin.Essentials.Preferences.Set("tel_number", telNumber);
+                // The verification run has already started the app once, and OnStart made the tables.
+                using var db = new SQLite.SQLiteConnection(Path.Combine(data, "DraviTix.db"), true);
+                db.CreateTable<DraviTix.Model.MyBookmark>();
+                db.CreateTable<DraviTix.Model.MyHistory>();
+            }
             if (custCode != null)
                 Xamarin.Essentials.Preferences.Set("cust_code", custCode);
             Device = AndroidDevice.Start(typeof(DraviTix.Droid.MainActivity).Assembly, settingsPath, data);
