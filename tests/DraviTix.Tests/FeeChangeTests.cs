@@ -53,7 +53,7 @@ namespace DraviTix.Tests
             }
             run.Expect("(DashBoard)");
             run.Device.OpenUri($"dravitix://quick?order={seq}");
-            run.Expect("기사님을 찾고 있습니다.");
+            run.Expect("10분마다 지연알림");
 
             // Raising the fee of the dispatching order goes to the server stand-in.
             run.Device.Tap("요금 변경");

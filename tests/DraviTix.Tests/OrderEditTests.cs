@@ -43,7 +43,7 @@ namespace DraviTix.Tests
 
             // A running order: only the fee changes, through the hub.
             run.Device.OpenUri($"dravitix://quick?order={running}");
-            run.Expect("기사님을 찾고 있습니다.");
+            run.Expect("분마다 지연알림");
             AppRun.Call(HttpMethod.Post, $"/callcenter/order/{running}/dispatch");
             run.Expect("기사님 연락");
             run.Device.Tap("오더수정");
@@ -62,6 +62,41 @@ namespace DraviTix.Tests
             AppRun.Call(HttpMethod.Post, $"/callcenter/order/{running}/finish");
             run.Device.OpenUri($"dravitix://quick?order={running}");
             Assert.DoesNotContain("오더수정", run.Expect("배송이 완료되었습니다!"));
+        }
+
+        [Fact]
+        public void EditDispatching_GoesThroughHubUpdate_LockedOnDispatch()
+        {
+            const string tel = "01055550162";
+            string code = AppRun.CreateCustomer(tel, "수정물산");
+            string seq = FeeChangeTests.InsertOrder(code, "수정물산", tel, 20000);
+            using var run = new AppRun(tel, code);
+            if (AppRun.InMaintenanceWindow)
+            {
+                run.Expect("서버점검 시간입니다.");
+                return;
+            }
+            run.Expect("(DashBoard)");
+            run.Device.OpenUri($"dravitix://quick?order={seq}");
+            run.Expect("분마다 지연알림");
+            run.Device.Tap("오더수정");
+            run.Expect("(OrderEdit)");
+            run.Device.Tap("22");
+            run.Device.Type("조심히", "파손주의");
+            run.Device.Tap("적용");
+            run.Device.Tap("수정요청");
+            run.Device.Tap("수정요청");
+            run.Expect("(OrderTrack)");
+            Assert.Contains("오더정보가 수정되었습니다.", run.Device.ToastLog);
+            Assert.Contains($"[hub] SR_Req_Order_ToUpdate_Cust({seq})", AppRun.ServerLog.ToString());
+            Assert.Contains("파손주의", (string)FeeChangeTests.Order(seq)["메모"]);
+
+            // A rider takes the order while it is being edited: the page locks.
+            run.Device.Tap("오더수정");
+            run.Expect("(OrderEdit)");
+            AppRun.Call(HttpMethod.Post, $"/callcenter/order/{seq}/dispatch");
+            run.Expect("배차가 완료되어 오더를 수정하실 수 없습니다.");
+            Assert.Contains("[버튼] 수정요청 (비활성)", run.Device.ReadScreen());
         }
     }
 }
