@@ -41,15 +41,18 @@ namespace DraviTix
         }
 
         /// <summary>
-        /// Runs on every appearance, including the return from SearchPage and the reload after a
-        /// failed save. Each run fetches the order again and replaces the view model, and adds the
-        /// SignalR subscriptions again.
+        /// Runs on every appearance, including the return from SearchPage. The order is fetched
+        /// into the view model on the first one only, since SearchPage writes its choice into that
+        /// view model; every run adds the SignalR subscriptions again.
         /// </summary>
         private async void OrderEditPage_Appearing(object sender, EventArgs e)
         {
-            OrderInfo = await App.RestService.GetOrderInfo(SeqNumber, true);
-            VM = new OrderViewModel(OrderInfo);
-            this.BindingContext = VM;
+            if (VM == null)
+            {
+                OrderInfo = await App.RestService.GetOrderInfo(SeqNumber, true);
+                VM = new OrderViewModel(OrderInfo);
+                this.BindingContext = VM;
+            }
 
             // With no group passed in, the group is asked from the server, as OrderTrack does. No
             // answer leaves only this order.

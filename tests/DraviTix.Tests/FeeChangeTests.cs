@@ -97,5 +97,32 @@ namespace DraviTix.Tests
                 .Select(o => (double)o["fee"]).OrderBy(f => f);
             Assert.Equal(new double[] { 12000, 15000 }, parts);
         }
+
+        [Fact]
+        public void FeeForm_RefusesSameFee_CutGoesToDiscount()
+        {
+            const string tel = "01055550152";
+            string code = AppRun.CreateCustomer(tel, "요금상사");
+            string seq = InsertOrder(code, "요금상사", tel, 20000);
+            using var run = new AppRun(tel, code);
+            if (AppRun.InMaintenanceWindow)
+            {
+                run.Expect("서버점검 시간입니다.");
+                return;
+            }
+            run.Expect("(DashBoard)");
+            run.Device.OpenUri($"dravitix://quick?order={seq}");
+            run.Expect("10분마다 지연알림");
+            run.Device.Tap("요금 변경");
+            run.Device.Tap("적용하기");
+            Assert.Contains("요금값이 변경되지 않았습니다.", run.Device.ToastLog);
+
+            run.Device.Tap("요금 변경");
+            run.Device.Type("20,000", "18,000");
+            run.Device.Tap("적용하기");
+            WaitHub(run);
+            var order = Order(seq);
+            Assert.Equal(new[] { 20000.0, 0, 2000, 18000 }, new[] { "기본요금", "추가요금", "할인금액", "전체금액" }.Select(k => order.Value<double>(k)));
+        }
     }
 }

@@ -23,22 +23,27 @@ namespace DraviTix.Tests
             }
             run.Expect("(DashBoard)");
 
-            // A reservation: the swapped route and a new memo are stored and shown.
+            // A reservation: a destination picked on the map and a new memo are stored and shown.
             run.Device.OpenUri($"dravitix://quick?order={reserved}");
             run.Expect("픽업 예정입니다.");
             run.Device.Tap("오더수정");
             run.Expect("(OrderEdit)");
-            run.Device.Tap("출발지 ⇅ 도착지");
+            run.Device.Tap("도착지");
+            run.Device.Tap("(pin_search)");
+            run.Device.Tap("다음");
+            run.Device.Type("이름", "삼성빌딩");
+            run.Device.Tap("도착지로 설정");
+            run.Expect("삼성빌딩");
             run.Device.Tap("22");
             run.Device.Type("조심히", "경비실에 맡겨주세요");
             run.Device.Tap("적용");
             run.Device.Tap("수정요청");
             run.Device.Tap("확인");
-            string screen = run.Expect("(OrderTrack)");
+            run.Expect("강남구 삼성동");
             Assert.Contains("오더정보가 수정되었습니다.", run.Device.ToastLog);
-            Assert.True(screen.IndexOf("강남구 대치동") < screen.IndexOf("강남구 역삼동"), screen);
             var order = FeeChangeTests.Order(reserved);
-            Assert.EndsWith("역삼동", (string)order["도착지동명"]);
+            Assert.Equal("삼성빌딩", (string)order["도착지고객"]);
+            Assert.EndsWith("삼성동", (string)order["도착지동명"]);
             Assert.Contains("경비실에 맡겨주세요", (string)order["메모"]);
 
             // A running order: only the fee changes, through the hub.
