@@ -130,10 +130,13 @@ namespace DraviTix.Tests
         {
             Device.Stop();
             // The process ends on a device: the next run gets new services (the hub login is the
-            // phone number read when SignalRService is made).
-            foreach (var field in typeof(DraviTix.App).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static))
-                if (field.Name.EndsWith("Service"))
+            // phone number read when SignalRService is made), and this run's pages hear no more messages.
+            const System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Instance;
+            foreach (var field in typeof(DraviTix.App).GetFields(hidden))
+                if (field.IsStatic && field.Name.EndsWith("Service"))
                     field.SetValue(null, null);
+            var clear = typeof(Xamarin.Forms.MessagingCenter).GetMethod("ClearSubscribers", hidden);
+            clear.Invoke(clear.IsStatic ? null : Xamarin.Forms.MessagingCenter.Instance, null);
         }
     }
 }

@@ -34,13 +34,13 @@ namespace DraviTix.Tests
             run.Device.Type("이름", "삼성빌딩");
             run.Device.Tap("도착지로 설정");
             run.Expect("삼성빌딩");
-            run.Device.Tap("22");
+            run.Device.Tap("22"); // the memo row's 변경
             run.Device.Type("조심히", "경비실에 맡겨주세요");
             run.Device.Tap("적용");
             run.Device.Tap("수정요청");
             run.Device.Tap("확인");
             run.Expect("강남구 삼성동");
-            Assert.Contains("오더정보가 수정되었습니다.", run.Device.ToastLog);
+            FeeChangeTests.ExpectToast(run, "오더정보가 수정되었습니다.");
             var order = FeeChangeTests.Order(reserved);
             Assert.Equal("삼성빌딩", (string)order["도착지고객"]);
             Assert.EndsWith("삼성동", (string)order["도착지동명"]);
@@ -53,12 +53,12 @@ namespace DraviTix.Tests
             run.Expect("기사님 연락");
             run.Device.Tap("오더수정");
             run.Expect("(OrderEdit)");
-            run.Device.Tap("25");
+            run.Device.Tap("25"); // the fee row's 변경
             run.Device.Type("18,000", "21,000");
             run.Device.Tap("적용하기");
             run.Device.Tap("수정요청");
             run.Expect("(OrderTrack)");
-            Assert.Contains("요금이 변경되었습니다.", run.Device.ToastLog);
+            FeeChangeTests.ExpectToast(run, "요금이 변경되었습니다.");
             Assert.Contains($"[hub] SR_Req_Order_ChangeFee_Cust({running})", AppRun.ServerLog.ToString());
             Assert.Equal(21000, FeeChangeTests.Order(running).Value<double>("전체금액"));
 
@@ -86,13 +86,13 @@ namespace DraviTix.Tests
             run.Expect("분마다 지연알림");
             run.Device.Tap("오더수정");
             run.Expect("(OrderEdit)");
-            run.Device.Tap("22");
+            run.Device.Tap("22"); // the memo row's 변경
             run.Device.Type("조심히", "파손주의");
             run.Device.Tap("적용");
             run.Device.Tap("수정요청");
             run.Device.Tap("수정요청");
             run.Expect("(OrderTrack)");
-            Assert.Contains("오더정보가 수정되었습니다.", run.Device.ToastLog);
+            FeeChangeTests.ExpectToast(run, "오더정보가 수정되었습니다.");
             Assert.Contains($"[hub] SR_Req_Order_ToUpdate_Cust({seq})", AppRun.ServerLog.ToString());
             Assert.Contains("파손주의", (string)FeeChangeTests.Order(seq)["메모"]);
 
