@@ -333,7 +333,6 @@ namespace Xamarin.Forms.Platform.Android
 
         protected override void EnableTimer()
         {
-            // Ui is null for a moment while the next run's device is being made.
             timer = new Timer(_ => AndroidDevice.Current.Ui?.Post(() => SendSignals(), timer: true), null, 16, 16);
         }
 

@@ -32,6 +32,9 @@ namespace DraviTix.Tests
         /// </summary>
         public AppRun(string telNumber = null, string custCode = null)
         {
+            // A new process: no page of an earlier run hears this run's messages.
+            var clear = typeof(Xamarin.Forms.MessagingCenter).GetMethod("ClearSubscribers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Instance);
+            clear.Invoke(clear.IsStatic ? null : Xamarin.Forms.MessagingCenter.Instance, null);
             StartServer();
             string data = Path.Combine(Path.GetTempPath(), "dravitix-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
@@ -130,13 +133,10 @@ namespace DraviTix.Tests
         {
             Device.Stop();
             // The process ends on a device: the next run gets new services (the hub login is the
-            // phone number read when SignalRService is made), and this run's pages hear no more messages.
-            const System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Instance;
-            foreach (var field in typeof(DraviTix.App).GetFields(hidden))
-                if (field.IsStatic && field.Name.EndsWith("Service"))
+            // phone number read when SignalRService is made).
+            foreach (var field in typeof(DraviTix.App).GetFields(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static))
+                if (field.Name.EndsWith("Service"))
                     field.SetValue(null, null);
-            var clear = typeof(Xamarin.Forms.MessagingCenter).GetMethod("ClearSubscribers", hidden);
-            clear.Invoke(clear.IsStatic ? null : Xamarin.Forms.MessagingCenter.Instance, null);
         }
     }
 }
