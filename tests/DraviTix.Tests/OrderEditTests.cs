@@ -90,7 +90,7 @@ namespace DraviTix.Tests
             run.Device.Type("조심히", "파손주의");
             run.Device.Tap("적용");
             run.Device.Tap("수정요청");
-            run.Device.Tap("수정요청");
+            run.Device.Tap("수정요청"); // SlideConfirmView's button for an order that is not reserved
             run.Expect("(OrderTrack)");
             FeeChangeTests.ExpectToast(run, "오더정보가 수정되었습니다.");
             Assert.Contains($"[hub] SR_Req_Order_ToUpdate_Cust({seq})", AppRun.ServerLog.ToString());
