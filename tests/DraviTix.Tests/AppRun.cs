@@ -32,6 +32,9 @@ namespace DraviTix.Tests
         /// </summary>
         public AppRun(string telNumber = null, string custCode = null)
         {
+            // A new process: no page of an earlier run hears this run's messages.
+            var clear = typeof(Xamarin.Forms.MessagingCenter).GetMethod("ClearSubscribers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Instance);
+            clear.Invoke(clear.IsStatic ? null : Xamarin.Forms.MessagingCenter.Instance, null);
             StartServer();
             string data = Path.Combine(Path.GetTempPath(), "dravitix-test-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
