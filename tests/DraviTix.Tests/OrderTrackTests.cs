@@ -17,12 +17,13 @@ namespace DraviTix.Tests
         /// Registers an order of the customer (역삼동 → 서초동, 오토, 선불, 12,000원) through the app's insert route
         /// with 001's save table, as OrderRegist sends it, and returns its number.
         /// </summary>
-        internal static string InsertOrder(string custCode, string tel, string name)
+        internal static string InsertOrder(string custCode, string tel, string name, string reserveTime = "", string pay = "1", string memo = "token/@/INT10")
         {
             DataTable dt = MySynetec.CreateSaveOrderPureTable(int.Parse(custCode), name, tel, "", "", 0, name, tel, "", "",
                 "서울특별시", "강남구", "역삼동", "1", 45733000, 13500000, "역삼동 1", 0, "받는분", "01099990000", "", "",
                 "서울특별시", "서초구", "서초동", "2", 45720000, 13480000, "서초동 2", "Y", 12000, 0, 0, 0, 12000, 12000, 0,
-                sNewStatus: MyCommon_Var.c_sRcpt, sOrdMemo: "token/@/INT10");
+                sNewStatus: reserveTime == "" ? MyCommon_Var.c_sRcpt : MyCommon_Var.c_sReserve, sOrdMemo: memo, sFeeGbn: pay,
+                sReserveGbn: reserveTime == "" ? "1" : "3", sRsvFreeTime: reserveTime, nReserveFreeDtTime: reserveTime == "" ? 0 : 60);
             string answer = AppRun.Call(HttpMethod.Post, "/Synetec/Order/RcptState/InsertOrderTodayByPureTable", JsonConvert.SerializeObject(dt));
             return JObject.Parse(answer).Value<string>("sMessage");
         }
@@ -31,6 +32,12 @@ namespace DraviTix.Tests
         internal static void CallCenter(string seq, string action)
         {
             AppRun.Call(HttpMethod.Post, $"/callcenter/order/{seq}/{action}");
+        }
+
+        /// <summary>The order's status on the server stand-in.</summary>
+        static string Status(string seq)
+        {
+            return (string)JArray.Parse(AppRun.Call(HttpMethod.Get, "/callcenter/orders")).First(o => o.Value<double>("seq").ToString("0") == seq)["status"];
         }
 
         static void ExpectToast(AppRun run, string text)
@@ -58,7 +65,7 @@ namespace DraviTix.Tests
             run.Expect("10분마다 지연알림"); // shown once the page listens to the hub
 
             CallCenter(seq, "dispatch");
-            run.Expect("기사님 연락");
+            run.Expect("비정상적인 위치에서 배차된 경우 체크바랍니다."); // the banner once the rider's order is read
             run.Device.Tap("기사님 연락");
             run.Device.Run("tap 6"); // the message circle (an icon without text) of PopupContactRider
             run.Device.Type("간략한 전달내용을 입력해주세요.", "문 앞에 두세요");
@@ -95,7 +102,81 @@ namespace DraviTix.Tests
             run.Device.Tap("오더취소");
             run.Device.Answer("예");
             ExpectToast(run, "오더취소 요청이 실패하였습니다. 잠시후 다시 시도해주세요.");
-            Assert.Contains("\"status\":\"11\"", AppRun.Call(HttpMethod.Get, "/callcenter/orders"));
+            Assert.Equal(MyCommon_Var.c_sAlloc, Status(taken));
+        }
+
+        [Fact]
+        public void Cancel_RunningOrderGoesThroughTheRiderToPending_ReservationIsCancelled()
+        {
+            const string tel = "01055551402";
+            string code = AppRun.CreateCustomer(tel, "취소상사");
+            string running = InsertOrder(code, tel, "취소상사");
+            CallCenter(running, "dispatch");
+            string reserved = InsertOrder(code, tel, "취소상사", DateTime.Now.AddHours(3).ToString("yyyy-MM-dd HH:mm"));
+            using var run = new AppRun(tel, code);
+            if (AppRun.InMaintenanceWindow)
+            {
+                run.Expect("서버점검 시간입니다.");
+                return;
+            }
+            run.Expect("현재 픽업중"); // the dashboard's hub requests are answered (they share one reply slot)
+            run.Device.OpenUri("dravitix://quick?order=" + running);
+            run.Expect("기사님 연락");
+            run.Device.Tap("오더취소");
+            run.Device.Tap("취소하기");
+            run.Expect("주문하신 오더가 보류중입니다.");
+            Assert.Equal(MyCommon_Var.c_sWait, Status(running));
+            Assert.Contains("[callrider]", AppRun.ServerLog.ToString());
+
+            run.Device.OpenUri("dravitix://quick?order=" + reserved);
+            run.Expect("예약시간 1시간전에 배차를 시작합니다.");
+            run.Device.Tap("오더취소");
+            run.Device.Answer("예");
+            run.Expect("주문하신 오더가 취소 되었습니다.");
+            Assert.Equal(MyCommon_Var.c_sCancel, Status(reserved));
+        }
+
+        [Fact]
+        public void CardOrder_DetailSheetOpensTheReceiptOfThePaymentMadeOnFinish()
+        {
+            const string tel = "01055551403";
+            string code = AppRun.CreateCustomer(tel, "영수증상사");
+            var keys = JObject.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "settings.json"))).SelectToken("defined.IAMPORT_HEADER");
+            using var http = new HttpClient();
+            var tokenRequest = new HttpRequestMessage(HttpMethod.Get, AppRun.ServerUrl + "/iamport/token");
+            tokenRequest.Headers.Add("imp_key", (string)keys["imp_key"]);
+            tokenRequest.Headers.Add("imp_secret", (string)keys["imp_secret"]);
+            string token = (string)JObject.Parse(http.Send(tokenRequest).Content.ReadAsStringAsync().Result).SelectToken("response.access_token");
+            var cardRequest = new HttpRequestMessage(HttpMethod.Post, AppRun.ServerUrl + "/iamport/subscribe/customers/12345678-01")
+            {
+                Content = new FormUrlEncodedContent(new[] { new System.Collections.Generic.KeyValuePair<string, string>("card_number", "1234-5678-1234-5678") })
+            };
+            cardRequest.Headers.Add("Authorization", token);
+            string seq;
+            AppRun.Call(HttpMethod.Post, "/iamport/_test/approve");
+            try
+            {
+                http.Send(cardRequest);
+                seq = InsertOrder(code, tel, "영수증상사", pay: "6", memo: "token/@/INT10/@/12345678-01");
+                CallCenter(seq, "dispatch");
+                CallCenter(seq, "finish");
+            }
+            finally
+            {
+                AppRun.Call(HttpMethod.Post, "/iamport/_test/decline");
+            }
+            using var run = new AppRun(tel, code);
+            if (AppRun.InMaintenanceWindow)
+            {
+                run.Expect("서버점검 시간입니다.");
+                return;
+            }
+            run.Device.OpenUri("dravitix://quick?order=" + seq);
+            run.Expect("최종요금 12,000원");
+            run.Device.Tap("상세보기");
+            run.Expect("오토, 편도, 카드");
+            run.Device.Tap("카드영수증");
+            run.Expect("[웹] " + AppRun.ServerUrl + "/iamport/receipts/imp_");
         }
     }
 }
