@@ -302,7 +302,7 @@ namespace Xamarin.Forms.Platform.Android
 
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => http.GetStreamAsync(uri, cancellationToken);
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("No isolated storage on this device");
+        public IIsolatedStorageFile GetUserStoreForApplication() => new AppStorage();
 
         public void OpenUriAction(Uri uri) => AndroidDevice.Current.OpenUri(uri.ToString());
 
@@ -324,6 +324,24 @@ namespace Xamarin.Forms.Platform.Android
             var lines = width <= 0 ? 1 : Math.Ceiling((text ?? "").Length * fontSize * 0.6 / Math.Max(width, 1));
             return new SizeRequest(new Size(width, lines * fontSize * 1.2));
         }
+    }
+
+    /// <summary>The app's private file store (Forms keeps its image cache there): a folder in the device data folder.</summary>
+    sealed class AppStorage : IIsolatedStorageFile
+    {
+        static string Full(string path) => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "isolated", path);
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTime(Full(path))));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
     }
 
     /// <summary>Animation frames every 16 ms on the UI thread.</summary>

@@ -137,7 +137,7 @@ namespace DraviTix.Tests
         }
 
         [Fact]
-        public void CardOrder_DetailSheetOpensTheReceiptOfThePaymentMadeOnFinish()
+        public void FinishedCardOrder_DetailSheetShowsTheSignature_AndOpensTheReceiptOfThePayment()
         {
             const string tel = "01055551403";
             string code = AppRun.CreateCustomer(tel, "영수증상사");
@@ -175,6 +175,9 @@ namespace DraviTix.Tests
             run.Expect("최종요금 12,000원");
             run.Device.Tap("상세보기");
             run.Expect("오토, 편도, 카드");
+            run.Device.Tap("서명확인"); // the signature image (a Uri image source) in a popup
+            run.Expect("== 팝업 (PopupAlert)");
+            run.Device.Back();
             run.Device.Tap("카드영수증");
             run.Expect("[웹] " + AppRun.ServerUrl + "/iamport/receipts/imp_");
         }
