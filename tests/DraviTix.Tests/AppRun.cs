@@ -58,6 +58,10 @@ namespace DraviTix.Tests
         public static bool InMaintenanceWindow =>
             TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, TimeZoneInfo.FindSystemTimeZoneById("Asia/Seoul")).Hour < 7;
 
+        /// <summary>True outside 08:00-22:00 Seoul time, when an order for now is refused with "운영시간은 08:00~22:00 입니다.".</summary>
+        public static bool OutOfServiceHours =>
+            TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, TimeZoneInfo.FindSystemTimeZoneById("Asia/Seoul")).Hour is < 8 or >= 22;
+
         /// <summary>Waits for <paramref name="text"/> on the screen and fails with the screen when it doesn't come.</summary>
         public string Expect(string text, double seconds = 20)
         {

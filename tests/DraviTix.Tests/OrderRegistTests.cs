@@ -108,6 +108,11 @@ namespace DraviTix.Tests
             run.Device.Type("남기실 메모를 입력해주세요", "경비실에 맡겨주세요");
             run.Device.Tap("적용");
             run.Device.Tap("오더 접수");
+            if (AppRun.OutOfServiceHours)
+            {
+                run.Expect("운영시간은 08:00~22:00 입니다.");
+                return;
+            }
             run.Expect("접수 확인");
             run.Device.Tap("접수하기");
             run.Expect("(OrderTrack)");
@@ -218,6 +223,11 @@ namespace DraviTix.Tests
             run.Device.Tap("적용하기");
             screen = run.Expect($"{quoted + 3000:n0}원");
             run.Device.Tap("오더 접수");
+            if (AppRun.OutOfServiceHours)
+            {
+                run.Expect("운영시간은 08:00~22:00 입니다.");
+                return;
+            }
             run.Device.Tap("접수하기");
             run.Expect("(OrderTrack)");
             var order = LastOrder("01055551302");

@@ -64,6 +64,11 @@ namespace DraviTix.Tests
             device.Tap("도착지");
             device.Tap("가나상사");
             device.Tap("오더 접수");
+            if (AppRun.OutOfServiceHours)
+            {
+                run.Expect("운영시간은 08:00~22:00 입니다.");
+                return;
+            }
             device.Tap("접수하기");
             string orders = AppRun.Call(HttpMethod.Get, "/Synetec/Order/RcptState/GetCustOrderToday_ByCustCode?nCustCode=" + code);
             Assert.Contains("/@/INT20", orders);
