@@ -6,6 +6,9 @@ using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
 using Android.StandIn;
+using Newtonsoft.Json.Linq;
+using Newtonsoft.Json;
+using Common_QuickStd;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -83,6 +86,21 @@ namespace DraviTix.Tests
             string code = Newtonsoft.Json.Linq.JObject.Parse(Call(HttpMethod.Post, save + "&nCustCode=0")).Value<string>("sCustCode");
             Call(HttpMethod.Post, save + $"&nCustCode={code}&sCustID=m{code}");
             return code;
+        }
+
+        /// <summary>
+        /// Registers an order on the server stand-in through the app's own insert route (a 001 save
+        /// table, as RestService.InsertOrderToday sends it) and returns its number.
+        /// </summary>
+        public static string InsertOrder(string custCode, string name, string tel, int fee, string status = "10", string payGbn = "3", string rsvTime = "", string destDong = "대치동")
+        {
+            var table = MySynetec.CreateSaveOrderPureTable(int.Parse(custCode), name, tel, "", "", int.Parse(custCode), name, tel, "", "",
+                "서울특별시", "강남구", "역삼동", "", 45732960, 13500000, "서울특별시 강남구 역삼동 1 / ", 0, destDong, "01099990000", "", "",
+                "서울특별시", "강남구", destDong, "", 45742680, 13499820, $"서울특별시 강남구 {destDong} 2 / ", "Y", fee, 0, 0, 0, fee, fee, 0,
+                "", "", "", status, "3", "● 조심히", "", "Y", "token/@/INT10", dStDtDist: 3.2, sFeeGbn: payGbn, sCarKind: "1", sCarType: null,
+                sReserveGbn: rsvTime == "" ? "1" : "3", sRsvFreeTime: rsvTime, nReserveFreeDtTime: rsvTime == "" ? 0 : 60);
+            string answer = Call(HttpMethod.Post, "/Synetec/Order/RcptState/InsertOrderTodayByPureTable", JsonConvert.SerializeObject(table));
+            return JObject.Parse(answer).Value<string>("sMessage");
         }
 
         /// <summary>Sends a request to the server stand-in and returns the answer's text.</summary>

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using System.Net.Http;
-using Common_QuickStd;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -11,21 +9,6 @@ namespace DraviTix.Tests
     /// <summary>Issue 15: re-pricing a running order, the dispatch-delay interval and the split payment on OrderTrack.</summary>
     public class FeeChangeTests
     {
-        /// <summary>
-        /// Registers an order on the server stand-in through the app's own insert route (a 001 save
-        /// table, as RestService.InsertOrderToday sends it) and returns its number.
-        /// </summary>
-        internal static string InsertOrder(string custCode, string name, string tel, int fee, string status = "10", string payGbn = "3", string rsvTime = "")
-        {
-            var table = MySynetec.CreateSaveOrderPureTable(int.Parse(custCode), name, tel, "", "", int.Parse(custCode), name, tel, "", "",
-                "서울특별시", "강남구", "역삼동", "", 45732960, 13500000, "서울특별시 강남구 역삼동 1 / ", 0, "대치동", "01099990000", "", "",
-                "서울특별시", "강남구", "대치동", "", 45742680, 13499820, "서울특별시 강남구 대치동 2 / ", "Y", fee, 0, 0, 0, fee, fee, 0,
-                "", "", "", status, "3", "● 조심히", "", "Y", "token/@/INT10", dStDtDist: 3.2, sFeeGbn: payGbn, sCarKind: "1", sCarType: null,
-                sReserveGbn: rsvTime == "" ? "1" : "3", sRsvFreeTime: rsvTime, nReserveFreeDtTime: rsvTime == "" ? 0 : 60);
-            string answer = AppRun.Call(HttpMethod.Post, "/Synetec/Order/RcptState/InsertOrderTodayByPureTable", JsonConvert.SerializeObject(table));
-            return JObject.Parse(answer).Value<string>("sMessage");
-        }
-
         /// <summary>The stored order as GetOrderInfoBySeqNo answers it.</summary>
         internal static JObject Order(string seq)
         {
@@ -57,7 +40,7 @@ namespace DraviTix.Tests
         {
             const string tel = "01055550151";
             string code = AppRun.CreateCustomer(tel, "분할상사", extra: "&sEtc1=" + Uri.EscapeDataString("분할"));
-            string seq = InsertOrder(code, "분할상사", tel, 20000);
+            string seq = AppRun.InsertOrder(code, "분할상사", tel, 20000);
             using var run = new AppRun(tel, code);
             if (AppRun.InMaintenanceWindow)
             {
@@ -123,7 +106,7 @@ namespace DraviTix.Tests
         {
             const string tel = "01055550152";
             string code = AppRun.CreateCustomer(tel, "요금상사");
-            string seq = InsertOrder(code, "요금상사", tel, 20000);
+            string seq = AppRun.InsertOrder(code, "요금상사", tel, 20000);
             using var run = new AppRun(tel, code);
             if (AppRun.InMaintenanceWindow)
             {

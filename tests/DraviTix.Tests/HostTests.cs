@@ -1,8 +1,5 @@
 using System;
 using System.Net.Http;
-using Common_QuickStd;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using Plugin.StoreReview;
 using Xunit;
 
@@ -15,8 +12,8 @@ namespace DraviTix.Tests
         public void PushesAndTheOrderLink_OpenWhenStartupIsDone()
         {
             string code = AppRun.CreateCustomer("01055550231", "푸시상사");
-            string first = InsertOrder(code, "푸시상사", "01055550231", "대치동");
-            string second = InsertOrder(code, "푸시상사", "01055550231", "삼성동");
+            string first = AppRun.InsertOrder(code, "푸시상사", "01055550231", 20000, payGbn: "1");
+            string second = AppRun.InsertOrder(code, "푸시상사", "01055550231", 20000, payGbn: "1", destDong: "삼성동");
             using var run = new AppRun("01055550231", code);
             if (AppRun.InMaintenanceWindow)
             {
@@ -63,7 +60,7 @@ namespace DraviTix.Tests
         public void SuspendedMember_IsLoggedOut_AndTheOrderLinkStillOpens()
         {
             string code = AppRun.CreateCustomer("01055550232", "정지상사");
-            string seq = InsertOrder(code, "정지상사", "01055550232", "대치동");
+            string seq = AppRun.InsertOrder(code, "정지상사", "01055550232", 20000, payGbn: "1");
             AppRun.Call(HttpMethod.Post, $"/callcenter/customer/{code}", "{\"사용여부\":\"N\"}");
             using var run = new AppRun("01055550232", code);
             if (AppRun.InMaintenanceWindow)
@@ -88,18 +85,6 @@ namespace DraviTix.Tests
             for (int i = 0; i < 50 && !AppRun.ServerLog.ToString().Contains("슬랙 경로 확인"); i++)
                 System.Threading.Thread.Sleep(100);
             Assert.Contains("[slack] services/YOUR_WEBHOOK_PATH", AppRun.ServerLog.ToString());
-        }
-
-        /// <summary>Registers an order of the customer on the server stand-in as the app's insert sends it; returns its number.</summary>
-        static string InsertOrder(string custCode, string name, string tel, string destDong)
-        {
-            var table = MySynetec.CreateSaveOrderPureTable(int.Parse(custCode), name, tel, "", "", int.Parse(custCode), name, tel, "", "",
-                "서울특별시", "강남구", "역삼동", "", 45732960, 13500000, "서울특별시 강남구 역삼동 1 / ", 0, destDong, "01099990000", "", "",
-                "서울특별시", "강남구", destDong, "", 45742680, 13499820, $"서울특별시 강남구 {destDong} 2 / ", "Y", 20000, 0, 0, 0, 20000, 20000, 0,
-                "", "", "", "10", "3", "", "", "Y", "token/@/INT10", dStDtDist: 3.2, sFeeGbn: "1", sCarKind: "1", sCarType: null,
-                sReserveGbn: "1", sRsvFreeTime: "", nReserveFreeDtTime: 0);
-            string answer = AppRun.Call(HttpMethod.Post, "/Synetec/Order/RcptState/InsertOrderTodayByPureTable", JsonConvert.SerializeObject(table));
-            return JObject.Parse(answer).Value<string>("sMessage");
         }
     }
 }

@@ -13,8 +13,8 @@ namespace DraviTix.Tests
             const string tel = "01055550161";
             string code = AppRun.CreateCustomer(tel, "수정상사");
             string rsv = DateTime.Now.AddDays(1).ToString("yyyy-MM-dd") + " 14:00";
-            string reserved = FeeChangeTests.InsertOrder(code, "수정상사", tel, 20000, "90", "3", rsv);
-            string running = FeeChangeTests.InsertOrder(code, "수정상사", tel, 18000);
+            string reserved = AppRun.InsertOrder(code, "수정상사", tel, 20000, "90", "3", rsv);
+            string running = AppRun.InsertOrder(code, "수정상사", tel, 18000);
             using var run = new AppRun(tel, code);
             if (AppRun.InMaintenanceWindow)
             {
@@ -74,7 +74,7 @@ namespace DraviTix.Tests
         {
             const string tel = "01055550162";
             string code = AppRun.CreateCustomer(tel, "수정물산");
-            string seq = FeeChangeTests.InsertOrder(code, "수정물산", tel, 20000);
+            string seq = AppRun.InsertOrder(code, "수정물산", tel, 20000);
             using var run = new AppRun(tel, code);
             if (AppRun.InMaintenanceWindow)
             {
