@@ -82,8 +82,8 @@ namespace DraviTix.Converters
     }
 
     /// <summary>
-    /// A mileage amount as text with thousands separators, signed when it is a deduction
-    /// (e.g. "+1,000", "-2,500").
+    /// A mileage amount as text with thousands separators; an earning gets a plus sign, a
+    /// deduction keeps its minus (e.g. "+1,000", "-2,500").
     /// </summary>
     public class MileageStringConverter : IValueConverter
     {
