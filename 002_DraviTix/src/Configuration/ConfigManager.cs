@@ -49,8 +49,8 @@ namespace DraviTix.Configuration
     }
 
     /// <summary>
-    /// Fee rates; 1.0 (no charge) until Remote Config gives others. A rate of 0 (key missing) is
-    /// not taken.
+    /// Fee rates, by which the fee is multiplied; 1.0 (the fee unchanged) until Remote Config
+    /// gives others. A rate of 0 (key missing) is not taken.
     /// </summary>
     public class RateConfig : ConfigModel
     {
