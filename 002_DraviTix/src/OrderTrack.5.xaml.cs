@@ -52,7 +52,7 @@ namespace DraviTix
                 indicator.IsVisible = false;
             }
         }
-
+                
 
         /// <summary>
         /// The status worker: the dispatcher ChangeStatusUI(EOrderStatus) in OrderTrack.4 runs it
