@@ -61,6 +61,20 @@ namespace DraviTix.Tests
         public static bool InMaintenanceWindow =>
             TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, TimeZoneInfo.FindSystemTimeZoneById("Asia/Seoul")).Hour < 7;
 
+        /// <summary>
+        /// Starts the app for a verified phone (and member) that opens on the shell; between 00:00 and
+        /// 07:00 Seoul time it checks that the startup closes the app instead, and gives null.
+        /// </summary>
+        public static AppRun StartShell(string telNumber, string custCode = null)
+        {
+            var run = new AppRun(telNumber, custCode);
+            if (!InMaintenanceWindow)
+                return run;
+            run.Expect("서버점검 시간입니다.");
+            run.Dispose();
+            return null;
+        }
+
         /// <summary>True outside 08:00-22:00 Seoul time, when an order for now is refused with "운영시간은 08:00~22:00 입니다.".</summary>
         public static bool OutOfServiceHours =>
             TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, TimeZoneInfo.FindSystemTimeZoneById("Asia/Seoul")).Hour is < 8 or >= 22;

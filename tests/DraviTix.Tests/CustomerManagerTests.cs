@@ -24,12 +24,9 @@ namespace DraviTix.Tests
         {
             const string tel = "01077190001";
             string code = AppRun.CreateCustomer(tel, "테스트물류");
-            using var run = new AppRun(tel, code);
-            if (AppRun.InMaintenanceWindow)
-            {
-                run.Expect("서버점검 시간입니다.");
+            using var run = AppRun.StartShell(tel, code);
+            if (run == null)
                 return;
-            }
             var device = run.Device;
             device.Run("flyout");
             device.Tap("거래처 관리");
@@ -93,12 +90,9 @@ namespace DraviTix.Tests
         [Fact]
         public void Guest_IsAskedToLogIn_ForSavedCustomersAndCards()
         {
-            using var run = new AppRun("01077190002");
-            if (AppRun.InMaintenanceWindow)
-            {
-                run.Expect("서버점검 시간입니다.");
+            using var run = AppRun.StartShell("01077190002");
+            if (run == null)
                 return;
-            }
             run.Device.Run("flyout");
             run.Device.Tap("거래처 관리");
             run.Expect("로그인이 필요한 서비스 입니다.");

@@ -10,12 +10,9 @@ namespace DraviTix.Tests
         {
             const string tel = "01055551101";
             string code = AppRun.CreateCustomer(tel, "현황상사");
-            using var run = new AppRun(tel, code);
-            if (AppRun.InMaintenanceWindow)
-            {
-                run.Expect("서버점검 시간입니다.");
+            using var run = AppRun.StartShell(tel, code);
+            if (run == null)
                 return;
-            }
             run.Expect("퀵 네트워크 배차현황이");
             run.Expect("오늘 주문하신 오더가 없습니다.");
 

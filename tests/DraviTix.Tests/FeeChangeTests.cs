@@ -41,12 +41,9 @@ namespace DraviTix.Tests
             const string tel = "01055550151";
             string code = AppRun.CreateCustomer(tel, "분할상사", extra: "&sEtc1=" + Uri.EscapeDataString("분할"));
             string seq = AppRun.InsertOrder(code, "분할상사", tel, 20000);
-            using var run = new AppRun(tel, code);
-            if (AppRun.InMaintenanceWindow)
-            {
-                run.Expect("서버점검 시간입니다.");
+            using var run = AppRun.StartShell(tel, code);
+            if (run == null)
                 return;
-            }
             run.Expect("(DashBoard)");
             run.Device.OpenUri($"dravitix://quick?order={seq}");
             run.Expect("10분마다 지연알림");
@@ -107,12 +104,9 @@ namespace DraviTix.Tests
             const string tel = "01055550152";
             string code = AppRun.CreateCustomer(tel, "요금상사");
             string seq = AppRun.InsertOrder(code, "요금상사", tel, 20000);
-            using var run = new AppRun(tel, code);
-            if (AppRun.InMaintenanceWindow)
-            {
-                run.Expect("서버점검 시간입니다.");
+            using var run = AppRun.StartShell(tel, code);
+            if (run == null)
                 return;
-            }
             run.Expect("(DashBoard)");
             run.Device.OpenUri($"dravitix://quick?order={seq}");
             run.Expect("10분마다 지연알림");

@@ -14,12 +14,9 @@ namespace DraviTix.Tests
             string code = AppRun.CreateCustomer("01055550231", "푸시상사");
             string first = AppRun.InsertOrder(code, "푸시상사", "01055550231", 20000, payGbn: "1");
             string second = AppRun.InsertOrder(code, "푸시상사", "01055550231", 20000, payGbn: "1", destDong: "삼성동");
-            using var run = new AppRun("01055550231", code);
-            if (AppRun.InMaintenanceWindow)
-            {
-                run.Expect("서버점검 시간입니다.");
+            using var run = AppRun.StartShell("01055550231", code);
+            if (run == null)
                 return;
-            }
             run.Expect("역삼동 → 대치동");
             Assert.False(string.IsNullOrEmpty(Xamarin.Essentials.Preferences.Get("fcm_token", null)));
             run.Device.WaitIdle();
@@ -62,12 +59,9 @@ namespace DraviTix.Tests
             string code = AppRun.CreateCustomer("01055550232", "정지상사");
             string seq = AppRun.InsertOrder(code, "정지상사", "01055550232", 20000, payGbn: "1");
             AppRun.Call(HttpMethod.Post, $"/callcenter/customer/{code}", "{\"사용여부\":\"N\"}");
-            using var run = new AppRun("01055550232", code);
-            if (AppRun.InMaintenanceWindow)
-            {
-                run.Expect("서버점검 시간입니다.");
+            using var run = AppRun.StartShell("01055550232", code);
+            if (run == null)
                 return;
-            }
             run.Expect("기존 고객정보가 존재하지 않아 로그아웃 됩니다.");
             run.Device.Answer("확인");
             Assert.Contains("로그아웃 되었습니다.", run.Device.ToastLog);

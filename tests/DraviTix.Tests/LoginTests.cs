@@ -12,12 +12,9 @@ namespace DraviTix.Tests
         public void NewPhone_Registers_ThenTwoProfilesAreListed_AndTheChosenOneLogsIn()
         {
             const string tel = "01066100001";
-            using var run = new AppRun(tel);
-            if (AppRun.InMaintenanceWindow)
-            {
-                run.Expect("서버점검 시간입니다.");
+            using var run = AppRun.StartShell(tel);
+            if (run == null)
                 return;
-            }
             var device = run.Device;
             device.Run("flyout");
             device.Tap("로그인");

@@ -32,12 +32,9 @@ namespace DraviTix.Tests
             FinishedOrder(code, "01055551801", 20000, "1", "서초동");
             FinishedOrder(code, "01055551801", 10000, "M", "반포동");
             AppRun.Call(HttpMethod.Post, $"/callcenter/customer/{code}", "{\"현마일리지\":52000}");
-            using var run = new AppRun("01055551801", code);
-            if (AppRun.InMaintenanceWindow)
-            {
-                run.Expect("서버점검 시간입니다.");
+            using var run = AppRun.StartShell("01055551801", code);
+            if (run == null)
                 return;
-            }
             run.Device.Run("flyout");
             run.Expect("52,000원");
             run.Device.Tap("52,000원");
@@ -80,12 +77,9 @@ namespace DraviTix.Tests
             {
                 CustCode = code, MileageAmount = 30000, RequestDate = DateTime.Now.AddHours(-1), TransferDate = DateTime.Now.AddHours(-9)
             }).Wait();
-            using var run = new AppRun("01055551802", code);
-            if (AppRun.InMaintenanceWindow)
-            {
-                run.Expect("서버점검 시간입니다.");
+            using var run = AppRun.StartShell("01055551802", code);
+            if (run == null)
                 return;
-            }
             run.Device.Run("flyout");
             run.Expect("40,000원");
             run.Device.Tap("40,000원");

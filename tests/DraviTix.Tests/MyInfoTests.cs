@@ -27,12 +27,9 @@ namespace DraviTix.Tests
             string second = AppRun.CreateCustomer(tel, "사아상회", extra: "&sDept=" + Uri.EscapeDataString("영업팀"));
             AppRun.Call(HttpMethod.Post, "/callcenter/customer/" + first, "{\"거래처번호\":710}");
             AppRun.Call(HttpMethod.Post, "/callcenter/customer/" + second, "{\"거래처번호\":710}");
-            using var run = new AppRun(tel, first);
-            if (AppRun.InMaintenanceWindow)
-            {
-                run.Expect("서버점검 시간입니다.");
+            using var run = AppRun.StartShell(tel, first);
+            if (run == null)
                 return;
-            }
             var device = run.Device;
 
             // Edit: the department from the company's list; a company member needs a contact.
@@ -100,12 +97,9 @@ namespace DraviTix.Tests
             string code = AppRun.CreateCustomer(tel, "자차상사");
             AppRun.Call(HttpMethod.Post, "/Synetec/Order/RcptState/InsertOrderTodayByPureTable",
                 $"[{{\"고객코드\":{code},\"전화번호\":\"{tel}\",\"상태\":\"10\",\"오더일자\":\"{DateTime.Now:yyyyMMdd}\"}}]");
-            using var run = new AppRun(tel, code);
-            if (AppRun.InMaintenanceWindow)
-            {
-                run.Expect("서버점검 시간입니다.");
+            using var run = AppRun.StartShell(tel, code);
+            if (run == null)
                 return;
-            }
             OpenMyInfo(run, "자차상사");
             run.Device.Tap("회원탈퇴");
             run.Device.Tap("탈퇴하기");

@@ -15,12 +15,9 @@ namespace DraviTix.Tests
             string rsv = DateTime.Now.AddDays(1).ToString("yyyy-MM-dd") + " 14:00";
             string reserved = AppRun.InsertOrder(code, "수정상사", tel, 20000, "90", "3", rsv);
             string running = AppRun.InsertOrder(code, "수정상사", tel, 18000);
-            using var run = new AppRun(tel, code);
-            if (AppRun.InMaintenanceWindow)
-            {
-                run.Expect("서버점검 시간입니다.");
+            using var run = AppRun.StartShell(tel, code);
+            if (run == null)
                 return;
-            }
             run.Expect("(DashBoard)");
 
             // A reservation: a destination picked on the map and a new memo are stored and shown.
@@ -75,12 +72,9 @@ namespace DraviTix.Tests
             const string tel = "01055550162";
             string code = AppRun.CreateCustomer(tel, "수정물산");
             string seq = AppRun.InsertOrder(code, "수정물산", tel, 20000);
-            using var run = new AppRun(tel, code);
-            if (AppRun.InMaintenanceWindow)
-            {
-                run.Expect("서버점검 시간입니다.");
+            using var run = AppRun.StartShell(tel, code);
+            if (run == null)
                 return;
-            }
             run.Expect("(DashBoard)");
             run.Device.OpenUri($"dravitix://quick?order={seq}");
             run.Expect("분마다 지연알림");

@@ -14,13 +14,9 @@ namespace DraviTix.Tests
         /// <summary>Starts a member on the dashboard and opens 오더 접수; null in the maintenance window.</summary>
         static AppRun Open(string tel, string name)
         {
-            var run = new AppRun(tel, AppRun.CreateCustomer(tel, name));
-            if (AppRun.InMaintenanceWindow)
-            {
-                run.Expect("서버점검 시간입니다.");
-                run.Dispose();
+            var run = AppRun.StartShell(tel, AppRun.CreateCustomer(tel, name));
+            if (run == null)
                 return null;
-            }
             run.Expect("오늘 주문하신 오더가");
             run.Device.Tap("오더 접수");
             run.Expect("(OrderRegist)");

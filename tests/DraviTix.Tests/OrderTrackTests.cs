@@ -52,12 +52,9 @@ namespace DraviTix.Tests
         {
             const string tel = "01055551401";
             string code = AppRun.CreateCustomer(tel, "추적상사");
-            using var run = new AppRun(tel, code);
-            if (AppRun.InMaintenanceWindow)
-            {
-                run.Expect("서버점검 시간입니다.");
+            using var run = AppRun.StartShell(tel, code);
+            if (run == null)
                 return;
-            }
             run.Expect("오늘 주문하신 오더가 없습니다.");
             string seq = InsertOrder(code, tel, "추적상사");
             run.Device.OpenUri("dravitix://quick?order=" + seq);
@@ -113,12 +110,9 @@ namespace DraviTix.Tests
             string running = InsertOrder(code, tel, "취소상사");
             CallCenter(running, "dispatch");
             string reserved = InsertOrder(code, tel, "취소상사", DateTime.Now.AddHours(3).ToString("yyyy-MM-dd HH:mm"));
-            using var run = new AppRun(tel, code);
-            if (AppRun.InMaintenanceWindow)
-            {
-                run.Expect("서버점검 시간입니다.");
+            using var run = AppRun.StartShell(tel, code);
+            if (run == null)
                 return;
-            }
             run.Expect("현재 픽업중"); // the dashboard's hub requests are answered (they share one reply slot)
             run.Device.OpenUri("dravitix://quick?order=" + running);
             run.Expect("기사님 연락");
@@ -165,12 +159,9 @@ namespace DraviTix.Tests
             {
                 AppRun.Call(HttpMethod.Post, "/iamport/_test/decline");
             }
-            using var run = new AppRun(tel, code);
-            if (AppRun.InMaintenanceWindow)
-            {
-                run.Expect("서버점검 시간입니다.");
+            using var run = AppRun.StartShell(tel, code);
+            if (run == null)
                 return;
-            }
             run.Device.OpenUri("dravitix://quick?order=" + seq);
             run.Expect("최종요금 12,000원");
             run.Device.Tap("상세보기");

@@ -32,12 +32,9 @@ namespace DraviTix.Tests
             AppRun.Call(HttpMethod.Post, $"/callcenter/order/{done}/dispatch");
             AppRun.Call(HttpMethod.Post, $"/callcenter/order/{done}/finish");
             AppRun.Call(HttpMethod.Post, $"/callcenter/order/{cancelled}/cancel");
-            using var run = new AppRun("01055551701", code);
-            if (AppRun.InMaintenanceWindow)
-            {
-                run.Expect("서버점검 시간입니다.");
+            using var run = AppRun.StartShell("01055551701", code);
+            if (run == null)
                 return;
-            }
             run.Device.Run("flyout");
             string screen = run.Device.Tap("주문 관리");
             Assert.Contains("서초동 2", screen);
@@ -97,12 +94,9 @@ namespace DraviTix.Tests
                 AppRun.Call(HttpMethod.Post, $"/callcenter/order/{seq}/dispatch");
                 AppRun.Call(HttpMethod.Post, $"/callcenter/order/{seq}/finish");
             }
-            using var run = new AppRun("01055551702", code);
-            if (AppRun.InMaintenanceWindow)
-            {
-                run.Expect("서버점검 시간입니다.");
+            using var run = AppRun.StartShell("01055551702", code);
+            if (run == null)
                 return;
-            }
             run.Device.Run("flyout");
             run.Device.Tap("주문 관리");
             Assert.Contains("[선택] 영업부", run.Device.Tap("이용 내역"));

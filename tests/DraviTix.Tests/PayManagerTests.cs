@@ -25,12 +25,9 @@ namespace DraviTix.Tests
         {
             const string tel = "01077200001";
             string code = AppRun.CreateCustomer(tel, "결제상사");
-            using var run = new AppRun(tel, code);
-            if (AppRun.InMaintenanceWindow)
-            {
-                run.Expect("서버점검 시간입니다.");
+            using var run = AppRun.StartShell(tel, code);
+            if (run == null)
                 return;
-            }
             var device = run.Device;
             device.Run("flyout");
             device.Tap("결제수단 관리");

@@ -13,12 +13,9 @@ namespace DraviTix.Tests
         {
             const string tel = "01077220001";
             string code = AppRun.CreateCustomer(tel, "설정상사");
-            using var run = new AppRun(tel, code);
-            if (AppRun.InMaintenanceWindow)
-            {
-                run.Expect("서버점검 시간입니다.");
+            using var run = AppRun.StartShell(tel, code);
+            if (run == null)
                 return;
-            }
             var device = run.Device;
 
             // The center: the Firestore stand-in's notices, one expanded; the call through the dialer.

@@ -123,12 +123,9 @@ namespace DraviTix.Tests
         {
             AppRun.CreateCustomer("01055550005", "차단확인"); // starts the server stand-in
             AppRun.Call(HttpMethod.Post, "/Synetec/CustomerMng/CustomerMng/SaveSubInfo?nCustCode=95385669&nTernNum=0&sCustName=x&sChargeTelNo=01055550004&sDeptName=&sChargeName=");
-            using var run = new AppRun("01055550004");
-            if (AppRun.InMaintenanceWindow)
-            {
-                run.Expect("서버점검 시간입니다.");
+            using var run = AppRun.StartShell("01055550004");
+            if (run == null)
                 return;
-            }
             run.Expect("(DashBoard)");
             run.Device.Run("flyout");
             run.Device.Tap("로그인");
