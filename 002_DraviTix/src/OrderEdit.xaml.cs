@@ -67,13 +67,11 @@ namespace DraviTix
         }
 
         /// <summary>
-        /// Only the MessagingCenter subscriptions are removed here. The handler detaches itself, so
-        /// it runs only on the first disappearance.
+        /// Only the MessagingCenter subscriptions are removed here, on every disappearance, since
+        /// each appearance adds them again.
         /// </summary>
         private void OrderEditPage_Disappearing(object sender, EventArgs e)
         {
-            Disappearing -= OrderEditPage_Disappearing;
-            
             MessagingCenter.Unsubscribe<SignalRService, List<int>>(this, "RunMultiShare");
             MessagingCenter.Unsubscribe<SignalRService, MyCommon_OrderStatus>(this, "RunSure");
         }
@@ -99,7 +97,7 @@ namespace DraviTix
 
         /// <summary>
         /// Runs when the server confirms a dispatch. A notice for a different order still locks
-        /// this page if the current order is in the same group, and SeqNumber then follows that
+        /// this page if that order is in the current order's group, and SeqNumber then follows that
         /// order. Otherwise the notice is ignored. The UI work is marshalled to the main thread
         /// because this handler is raised from the SignalR callback.
         /// </summary>
@@ -107,7 +105,7 @@ namespace DraviTix
         {
             if (orderStatus.m_nSeqNo.ToString() != SeqNumber)
             {
-                if (MyOrderGroup != null && MyOrderGroup.Any(seq => seq.ToString() == SeqNumber) == true)
+                if (MyOrderGroup != null && MyOrderGroup.Contains(orderStatus.m_nSeqNo))
                 {
                     SeqNumber = orderStatus.m_nSeqNo.ToString();
                 }

@@ -183,7 +183,7 @@ namespace DraviTix
             // follows follows it; otherwise the event belongs to someone else.
             if (orderStatus.m_nSeqNo.ToString() != SeqNumber)
             {
-                if (MyOrderGroup != null && MyOrderGroup.Any(seq => seq.ToString() == SeqNumber))
+                if (MyOrderGroup != null && MyOrderGroup.Contains(orderStatus.m_nSeqNo))
                     SeqNumber = orderStatus.m_nSeqNo.ToString();
                 else
                     return;

@@ -61,6 +61,12 @@ namespace DraviTix.Tests
             run.Expect("기사님을 찾고 있습니다.");
             run.Expect("10분마다 지연알림"); // shown once the page listens to the hub
 
+            // Another order of the customer, leaving from elsewhere (not its group), gets a rider: the page keeps waiting.
+            CallCenter(AppRun.InsertOrder(code, "추적상사", tel, 9000), "dispatch");
+            string screen = run.Device.Run("wait 2");
+            Assert.Contains("기사님을 찾고 있습니다.", screen);
+            Assert.DoesNotContain("기사님 연락", screen);
+
             CallCenter(seq, "dispatch");
             run.Expect("비정상적인 위치에서 배차된 경우 체크바랍니다."); // the banner once the rider's order is read
             run.Device.Tap("기사님 연락");
