@@ -67,6 +67,17 @@ namespace DraviTix.Tests
             Assert.DoesNotContain("다라물산", screen);
             device.Type("ㄱ", "");
 
+            // No phone; a plain-text search (a phone number) still goes through every customer.
+            device.Tap("추가");
+            device.Run("type 4 해바라기꽃집");
+            AddressAndAdd(run, "명동길 74", "서울 중구 명동길 74");
+            run.Expect("해바라기꽃집");
+            screen = device.Type("검색어를 입력해주세요.", "01012340002");
+            Assert.Contains("다라물산", screen);
+            Assert.DoesNotContain("해바라기꽃집", screen);
+            Assert.DoesNotContain("가나상사", screen);
+            device.Run("type 3 \"\""); // the search entry (its text is a number, so by line)
+
             // Edit.
             device.Tap("가나상사");
             run.Expect("거래처 상세정보");

@@ -452,7 +452,7 @@ namespace DraviTix.Util
             {
                 return custList.Where(e => System.Text.RegularExpressions.Regex.IsMatch(e.MainText, pattern));
             }
-            else return custList.Where(e => e.MainText.Contains(x) || e.SubText.Contains(x) || e.TelNumber.Contains(x) || e.ChargeName?.Contains(x) == true);
+            else return custList.Where(e => e.MainText.Contains(x) || e.SubText.Contains(x) || e.TelNumber?.Contains(x) == true || e.ChargeName?.Contains(x) == true);
         }
         public static bool IsHangulChosung(string text)
         {
