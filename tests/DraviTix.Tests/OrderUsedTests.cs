@@ -29,7 +29,7 @@ namespace DraviTix.Tests
             string cancelled = InsertOrder(code, "01055551701", "20", 12000, "반포상회", "반포동");
             // A reservation the call centre has already given to a rider.
             InsertOrder(code, "01055551701", "90", 18000, "양재상회", "양재동", rider: 1001);
-            AppRun.Call(HttpMethod.Post, $"/callcenter/order/{done}/dispatch");
+            AppRun.Call(HttpMethod.Post, $"/callcenter/order/{done}/dispatch?riderName={Uri.EscapeDataString("김민수")}");
             AppRun.Call(HttpMethod.Post, $"/callcenter/order/{done}/finish");
             AppRun.Call(HttpMethod.Post, $"/callcenter/order/{cancelled}/cancel");
             using var run = AppRun.StartShell("01055551701", code);
@@ -76,6 +76,7 @@ namespace DraviTix.Tests
                 var sheet = book.Worksheet("이용내역");
                 Assert.Equal(2, sheet.LastRowUsed().RowNumber());
                 Assert.Equal("서초상회", sheet.Cell(2, 8).GetString());
+                Assert.Equal("김민수", sheet.Cell(2, 14).GetString());
             }
 
             run.Device.Run("type 6 " + DateTime.Today.AddDays(1).ToString("yyyy-MM-dd"));
