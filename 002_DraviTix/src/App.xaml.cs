@@ -149,7 +149,7 @@ namespace DraviTix
                             }
                             await Task.Delay(1000);
                         }
-                        await AppShell.Instance.Navigation.RemovePageAsync(page);
+                        await AppShell.Instance.Navigation.PopModalAsync();
                     }
                     else isValidToken = true;
 
