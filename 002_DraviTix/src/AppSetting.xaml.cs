@@ -28,14 +28,23 @@ namespace DraviTix
             lbIntervalTime.Text = $"{curIntervalTime}분 간격";
 
             lbCurVersion.Text = $"버전 v{AppInfo.VersionString}";
-            // Build strings are compared ordinally as text, not numerically, so "9" sorts after
-            // "10"; the update label shows only when the stored store build sorts after the
+            // Build strings are compared numerically when both are whole numbers, otherwise as
+            // text; the update label shows only when the stored store build sorts after the
             // installed one.
-            if (App.ConfigManager.MyVersion.StoreBuild != null && string.Compare(AppInfo.BuildString, App.ConfigManager.MyVersion.StoreBuild) < 0)
+            if (App.ConfigManager.MyVersion.StoreBuild != null && CompareBuild(AppInfo.BuildString, App.ConfigManager.MyVersion.StoreBuild) < 0)
             {
                 lbStoreVersion.Text = "업데이트";
                 isLatestVersion = false;
             }
+        }
+
+        internal static int CompareBuild(string installed, string store)
+        {
+            if (long.TryParse(installed, out long a) && long.TryParse(store, out long b))
+            {
+                return a.CompareTo(b);
+            }
+            return string.Compare(installed, store);
         }
 
         private void ChangeSwitchUI(ImageButton button, bool isToggled)
