@@ -61,10 +61,9 @@ namespace DraviTix
             // Read Firebase 완료될때까지 대기
             await App.IsRemoteConfigFetched.Task;
 
-            // This is an ordinal string comparison, not a numeric one, so "9" sorts after "10".
-            // Builds must have equal digit counts for the gate to hold. A null MinimumBuild
-            // disables the gate.
-            if (null != App.ConfigManager.MyVersion.MinimumBuild && String.Compare(AppInfo.BuildString, App.ConfigManager.MyVersion.MinimumBuild) < 0)
+            // Builds that are plain numbers are compared numerically; any other form falls back
+            // to a string comparison. A null MinimumBuild disables the gate.
+            if (null != App.ConfigManager.MyVersion.MinimumBuild && AppSetting.CompareBuild(AppInfo.BuildString, App.ConfigManager.MyVersion.MinimumBuild) < 0)
             {
                 await laodingIndi.Close();
                 Application.Current.MainPage = new UpdatePage();
@@ -198,7 +197,7 @@ namespace DraviTix
             laodingIndi.Close();
             App.IsBasicInfoCompleted.TrySetResult(true);
 
-            if (null != App.ConfigManager.MyVersion.StoreBuild && String.Compare(AppInfo.BuildString, App.ConfigManager.MyVersion.StoreBuild) < 0)
+            if (null != App.ConfigManager.MyVersion.StoreBuild && AppSetting.CompareBuild(AppInfo.BuildString, App.ConfigManager.MyVersion.StoreBuild) < 0)
             {
                 var newVersionAlert = new SlideAlertView("업데이트 알림", $"앱의 새로운 버전이 있습니다.\n업데이트를 진행할까요?");
                 newVersionAlert.Show();

@@ -136,6 +136,10 @@ namespace DraviTix.Tests
         public void BuildBelowTheMinimum_ShowsTheUpdatePage()
         {
             string code = AppRun.CreateCustomer("01055550003", "버전상사");
+            // Builds are compared as numbers: build 100 passes a minimum of 99.
+            using (var newer = StartWith("01055550003", code, "\"minimum_build\": \"100\"", "\"minimum_build\": \"99\""))
+                if (!AppRun.InMaintenanceWindow)
+                    newer.Expect("(DashBoard)");
             using var run = StartWith("01055550003", code, "\"minimum_build\": \"100\"", "\"minimum_build\": \"101\"");
             if (AppRun.InMaintenanceWindow)
             {
