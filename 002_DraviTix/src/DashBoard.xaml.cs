@@ -175,8 +175,9 @@ namespace DraviTix
         async void SignalService_OnOrderPickupDone(object sender, MyCommon_RunStatus args)
         {
             // OrderInProgress is set to null at the start of each refresh, so a PickupDone push
-            // that arrives during a refresh reaches this comparison while it is null.
-            if (args.m_nSeqNo != OrderInProgress.SEQNO) // 진행중인 오더 seqno와 픽업완료된 seqno가 다르면 리턴.
+            // that arrives during a refresh finds it null and leaves the update to that refresh.
+            var order = OrderInProgress;
+            if (order == null || args.m_nSeqNo != order.SEQNO) // 진행중인 오더 seqno와 픽업완료된 seqno가 다르면 리턴.
                 return;
 
             await RefreshLatestOrder();
