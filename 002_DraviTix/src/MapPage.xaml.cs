@@ -221,6 +221,7 @@ namespace DraviTix
             // Any earlier pin is removed so only the pin at the chosen position remains while the
             // contact details are entered.
             this.map.Pins.Clear();
+            (IsStart ? startStream : destStream).Position = 0;
             this.map.Pins.Add(new Pin
             {
                 Label = IsStart ? "출발지" : "도착지",
@@ -243,6 +244,12 @@ namespace DraviTix
                 return;
             }
 
+            if (this.curAddrInfo == null)
+            {
+                DisplayAlert("알림", "현위치의 주소정보를 가져올 수 없습니다.", "확인");
+                return;
+            }
+
             if (IsStart)
             {
                 VM.StartCustName     = this.etName.Text;
@@ -253,8 +260,7 @@ namespace DraviTix
                 VM.StartAddressExt   = this.etAddressExt.Text;
                 VM.StartPosition     = this.curPosition;
                 // The region parts are stored in the fixed order Sido, GunGu, Dong, Ri, taken from
-                // the last address lookup, which may differ from the label text if a lookup
-                // failed.
+                // the last address lookup.
                 VM.StartSiGuDong     = new string[] { this.curAddrInfo.Sido, this.curAddrInfo.GunGu, this.curAddrInfo.Dong, this.curAddrInfo.Ri };
             }
             else
