@@ -23,9 +23,9 @@ namespace DraviTix
       if (latestData != null && latestData.Count != 0)
       {
 
-        // Sorting ascending and taking five keeps the five earliest dates, and Reverse lists those
+        // Sorting descending and taking five keeps the five latest dates, listed
         // newest first.
-        var nowLatestData = latestData.OrderBy(a => a.Date).Take(5).Reverse().ToList();
+        var nowLatestData = latestData.OrderByDescending(a => a.Date).Take(5).ToList();
         foreach (var item in nowLatestData)
         {
           item.DateString = item.Date.ToString("yyyy/MM/dd (ddd)");
