@@ -249,7 +249,7 @@ namespace DraviTix
                         using (httpClient)
                         {
                             var postURL = await AppConfigService.Instance.OrderSendURL();
-                            await httpClient.PostAsync(postURL, stringContent);
+                            (await httpClient.PostAsync(postURL, stringContent)).EnsureSuccessStatusCode();
                         }
 
                         // The local order state is set to order-requested only after the post has
@@ -325,7 +325,7 @@ namespace DraviTix
                         using (httpClient)
                         {
                             var postURL = await AppConfigService.Instance.OrderSendURL();
-                            await httpClient.PostAsync(postURL, stringContent);
+                            (await httpClient.PostAsync(postURL, stringContent)).EnsureSuccessStatusCode();
                         }
                         await App.Database.Update주문연동데이터S2K(StartData.서버DB입력);
                         // The edited list is inserted locally as a new row. The number it returns
