@@ -275,12 +275,14 @@ namespace DraviTix
                         orderInfo.m_sCarWeight = this.VM.TruckDetail[0];
                         orderInfo.m_sCarType = this.VM.TruckDetail[1];
 
-                        // For any weight other than "1t" or "1.4t", the push token is replaced
+                        // For any weight other than "1t" or "1.4t", a stored push token is replaced
                         // with "푸시알림OFF". "INT10" also becomes "INT0", but only when the interval
                         // was exactly 10, because other values do not match that text.
                         if (orderInfo.m_sCarWeight != "1t" && orderInfo.m_sCarWeight != "1.4t")
                         {
-                            orderInfo.m_sOrdMemo = orderInfo.m_sOrdMemo.Replace(Preferences.Get("fcm_token", string.Empty), "푸시알림OFF");
+                            string fcmToken = Preferences.Get("fcm_token", string.Empty);
+                            if (!string.IsNullOrEmpty(fcmToken))
+                                orderInfo.m_sOrdMemo = orderInfo.m_sOrdMemo.Replace(fcmToken, "푸시알림OFF");
                             orderInfo.m_sOrdMemo = orderInfo.m_sOrdMemo.Replace("INT10", "INT0");
                         }
                     }
