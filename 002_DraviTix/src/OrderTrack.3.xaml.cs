@@ -100,9 +100,9 @@ namespace DraviTix
             if (await App.RestService.UpdateOrderToday(updateOrderPure))
             {
                 var orderInfoNew = await App.RestService.GetOrderInfo(OrderInfo.오더번호.ToString(), true);
-                // The request counts as failed only when both the pay code and the total differ
-                // from what was sent; a server row matching either one is accepted.
-                if (orderInfoNew != null && orderInfoNew.요금구분 != payGbnUpdate && orderInfoNew.전체금액 != feeUpdate)
+                // The request counts as failed when either the pay code or the total differs
+                // from what was sent; only a server row matching both is accepted.
+                if (orderInfoNew != null && (orderInfoNew.요금구분 != payGbnUpdate || orderInfoNew.전체금액 != feeUpdate))
                 {
                     Common.Toast("분할결제 요청이 실패했습니다.", EToastDuration.SHORT);
                     (sender as View).IsEnabled = true;
@@ -406,7 +406,7 @@ namespace DraviTix
                         Common.Toast("요금추가 마일리지가 부족합니다.", EToastDuration.SHORT);
                         (sender as View).IsEnabled = true;
                         indicator.IsVisible = false;
-                        slChangeFee.IsVisible = false;
+                        slChangeFee.IsVisible = true;
                         return;
                     }
 
@@ -590,8 +590,12 @@ namespace DraviTix
                     return;
                 }
 
-                // First throws when the order is not in today's list.
-                var orderData = custOrders.First(o => o.SEQNO == OrderInfo.오더번호);
+                // Nothing is updated when the order is not in today's list.
+                var orderData = custOrders.FirstOrDefault(o => o.SEQNO == OrderInfo.오더번호);
+                if (orderData == null)
+                {
+                    return;
+                }
 
                 var status = orderData.GetStatusByOrderTime();
                 if (status == "픽업중" || status == "배송중")
