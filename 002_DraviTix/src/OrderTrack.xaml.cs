@@ -464,8 +464,11 @@ namespace DraviTix
                 System.Threading.Tasks.Task.Run(async () =>
                 {
                     await Task.Delay(500);
-                    if (!cts.IsCancellationRequested)
-                        indicator.IsVisible = true;
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        if (!cts.IsCancellationRequested)
+                            indicator.IsVisible = true;
+                    });
                 });
             }
             else
