@@ -50,6 +50,7 @@ namespace DraviTix
             {
                 // The callback receives an index into Common.user.PinList. The first call builds
                 // the whole list. Every later call refreshes only the pinned entry at index old.
+                isFirst = false;
                 viewModel = new SearchPageViewModel(old =>
                 {
                     // isFirst stays false until the first full load has run. After that, this
@@ -338,7 +339,7 @@ namespace DraviTix
             List<UserRestaurant> filterList = Common.user.PinList.FindAll(s => restaurants.Exists(p => p.ID == s.ID) && s.IsLightColor);
             
             //빠른식사가 없으면 그냥 원본 리스트 보여줌
-            if (filterList.Count == 0)
+            if (!(bool)btn.Tag || filterList.Count == 0)
                 RestaurantCollectionView.ItemsSource = searchList;
             else
                 RestaurantCollectionView.ItemsSource = filterList;
