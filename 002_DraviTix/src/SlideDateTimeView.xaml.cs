@@ -106,8 +106,15 @@ namespace DraviTix
             }
 
             // IndexOf returns -1 if the date falls outside the 30-day window (an older stored
-            // reservation or a roll past midnight on the last day), which makes this lookup throw.
-            lbDate = slDates.Children[dates.IndexOf(curDate.Date)] as Label;
+            // reservation or a roll past midnight on the last day), so the nearest day in the
+            // window is selected instead.
+            int dateIndex = dates.IndexOf(curDate.Date);
+            if (dateIndex < 0)
+            {
+                dateIndex = curDate.Date < dates[4] ? 4 : 33;
+                curDate = dates[dateIndex];
+            }
+            lbDate = slDates.Children[dateIndex] as Label;
             lbAmPm = slAmPm.Children[ampm.IndexOf(curAmPm)] as Label;
             lbHour = slHours.Children[hours.IndexOf(curHour)] as Label;
             lbMinute = slMinutes.Children[minutes.IndexOf(curMinute)] as Label;
@@ -233,7 +240,7 @@ namespace DraviTix
 
                 // Converts the 12-hour pick back to 24-hour: 12 AM becomes 0, 1–11 PM add 12, 12
                 // PM stays 12.
-                if (ap == DateTime.Now.ToString("tt"))
+                if (ap == DateTime.Now.Date.ToString("tt"))
                 {
                     if (hour == 12)
                         hour = 0;
