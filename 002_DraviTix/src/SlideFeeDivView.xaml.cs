@@ -30,6 +30,7 @@ namespace DraviTix
                 slider.UpperValue = totalFee;
             else
                 slider.UpperValue = 0;
+            RangeSlider_UpperValueChanged(slider, EventArgs.Empty);
         }
 
         TaskCompletionSource<double?> _tcs;
