@@ -207,7 +207,8 @@ namespace DraviTix
 			(sender as View).IsEnabled = false;
 			if (Bookmarks != null)
 			{
-				foreach (var item in clvList.SelectedItems)
+				var selected = clvList.SelectedItems.ToList();
+				foreach (var item in selected)
 				{
 					// This removes from the collection the caller passed in, so the caller's list
 					// shrinks too.
@@ -215,7 +216,8 @@ namespace DraviTix
 				}
 				// Listeners get the selection only after its entries are gone from the list. The
 				// popup closes only when nothing is left.
-				OnItemsDeleted?.Invoke(this, clvList.SelectedItems);
+				OnItemsDeleted?.Invoke(this, selected);
+				clvList.SelectedItems.Clear();
 
 				if (Bookmarks.Count == 0)
 				{
@@ -224,11 +226,13 @@ namespace DraviTix
 			}
 			else if (Customers != null)
 			{
-				foreach (var item in clvList.SelectedItems)
+				var selected = clvList.SelectedItems.ToList();
+				foreach (var item in selected)
 				{
 					Customers.Remove(item as MyCustomer);
 				}
-				OnItemsDeleted?.Invoke(this, clvList.SelectedItems);
+				OnItemsDeleted?.Invoke(this, selected);
+				clvList.SelectedItems.Clear();
 
 				if (Customers.Count == 0)
 				{
@@ -237,11 +241,13 @@ namespace DraviTix
 			}
 			else if (Histories != null)
 			{
-				foreach (var item in clvList.SelectedItems)
+				var selected = clvList.SelectedItems.ToList();
+				foreach (var item in selected)
 				{
 					Histories.Remove(item as MyHistory);
 				}
-				OnItemsDeleted?.Invoke(this, clvList.SelectedItems);
+				OnItemsDeleted?.Invoke(this, selected);
+				clvList.SelectedItems.Clear();
 
 				if (Histories.Count == 0)
 				{
