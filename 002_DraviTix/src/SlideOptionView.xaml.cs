@@ -274,15 +274,22 @@ namespace DraviTix
             {
                 if (pkTruckWeight.SelectedIndex < 3)
                 {
-                    pkTruckType.ItemsSource = TruckModel.List.FindAll(x => x.TypeName != "플축윙" && x.TypeName != "플축카고");
+                    SetTruckTypeSource(TruckModel.List.FindAll(x => x.TypeName != "플축윙" && x.TypeName != "플축카고"));
                     return;
                 }
 
-                pkTruckType.ItemsSource = TruckModel.List.FindAll(x => x.TypeName != "플축윙" && x.TypeName != "플축카고" && x.TypeName != "호루");
+                SetTruckTypeSource(TruckModel.List.FindAll(x => x.TypeName != "플축윙" && x.TypeName != "플축카고" && x.TypeName != "호루"));
                 return;
             }
 
-            pkTruckType.ItemsSource = TruckModel.List.FindAll(x => x.TypeName != "호루");
+            SetTruckTypeSource(TruckModel.List.FindAll(x => x.TypeName != "호루"));
+        }
+
+        private void SetTruckTypeSource(List<TruckModel> list)
+        {
+            var prevType = pkTruckType.SelectedItem as TruckModel;
+            pkTruckType.ItemsSource = list;
+            pkTruckType.SelectedItem = (prevType != null && list.Contains(prevType)) ? prevType : null;
         }
 
         /// <summary>

@@ -137,6 +137,16 @@ namespace DraviTix.Tests
             Assert.Contains("도착지에서 현금결제", screen);
 
             screen = TapLine(run, screen, "[누름] 변경", 2);
+            // A truck type stays as picked when a new weight changes the list of types.
+            screen = run.Device.Tap("트럭");
+            var pickers = Regex.Matches(screen, @"^ *(\d+)\. \[선택\]", RegexOptions.Multiline).Select(m => m.Groups[1].Value).ToList();
+            run.Device.Run($"pick {pickers[0]} 4");
+            Assert.Contains("[선택] 리프트카고", run.Device.Run($"pick {pickers[1]} 4"));
+            run.Device.Run($"pick {pickers[0]} 0");
+            run.Device.Run("check " + LineNo(screen, "( ) 박스"));
+            run.Device.Type("(수량)", "3");
+            screen = TapLine(run, run.Device.Tap("적용"), "[누름] 변경", 2);
+            Assert.Contains("[선택] 리프트카고", screen);
             run.Device.Tap("다마스");
             run.Device.Tap("왕복");
             screen = run.Device.Tap("적용");
