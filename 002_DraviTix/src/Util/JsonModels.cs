@@ -182,7 +182,7 @@ namespace DraviTix.Util
                 if (jukyoPlus.Contains(target))
                 {
                     var index = jukyoPlus.IndexOf(target) + target.Length;
-                    return Common_QuickStd.MyUtil.IntParse(jukyoPlus[index]);
+                    return index < jukyoPlus.Length ? Common_QuickStd.MyUtil.IntParse(jukyoPlus[index]) : 1;
                 }
             }
             return 1;
