@@ -1257,7 +1257,7 @@ namespace DraviTix.Util
 
             Dictionary<string, string> param = new Dictionary<string, string>
             {
-                { "query", keyword.Trim() },
+                { "query", System.Web.HttpUtility.UrlEncode(keyword.Trim()) },
                 { "page", page.ToString() }
             };
 
@@ -1333,7 +1333,7 @@ namespace DraviTix.Util
 
             Dictionary<string, string> param = new Dictionary<string, string>
             {
-                { "query", keyword.Trim() },
+                { "query", System.Web.HttpUtility.UrlEncode(keyword.Trim()) },
                 { "page", page.ToString() }
             };
 
