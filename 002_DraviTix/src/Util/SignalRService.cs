@@ -62,6 +62,9 @@ namespace DraviTix.Util
             if (ex != null)
             {
                 CloseSignalR();
+
+                if (tcs != null)
+                    tcs.TrySetResult(false);
             }
 
             return null;
@@ -193,9 +196,9 @@ namespace DraviTix.Util
             // The returned bool is ignored here because a failed attempt completes tcs with false,
             // so awaiting tcs covers both outcomes.
             await CreateAndConnect(5000);
-            // Completed only by the server's login reply (true) or by a failed connect attempt
-            // (false); if the hub connects but never sends the login reply, this await does not
-            // return.
+            // Completed by the server's login reply (true), or with false by a failed connect
+            // attempt, a failed login-id call, a multi-login notice or a close with an error; if
+            // the hub connects and stays silent, this await does not return.
             return await tcs.Task;
         }
 
@@ -249,6 +252,7 @@ namespace DraviTix.Util
             }
             catch (Exception)
             {
+                tcs?.TrySetResult(false);
             }
         }
 
@@ -258,6 +262,7 @@ namespace DraviTix.Util
             // The server reports the same login elsewhere; this client drops its connection, and
             // the Closed handler clears IsLogined.
             this.CloseSignalR();
+            tcs?.TrySetResult(false);
         }
 
         // [서버 → 고객]
@@ -359,6 +364,7 @@ namespace DraviTix.Util
                 // Cleared before sending so that an empty value after the wait means no reply came
                 // within the timeout.
                 m_sJsonResult = string.Empty;
+                m_autoEvent.Reset();
                 await m_hubConnection.InvokeAsync("SR_Method_PostToCcMaster", "SR_Req_RunDelay_Interval_Cust", sJsonString);
 
                 return await Task.Run<int>(() =>
@@ -445,6 +451,7 @@ namespace DraviTix.Util
                 String sJsonString = new MyJson("PIPE_ORDER_FORM", "ORDER_REQ_GROUPINFO_CUST", this.sLoginId, SArr, null, null, null).ToString();
 
                 m_sJsonResult = string.Empty;
+                m_autoEvent.Reset();
                 await m_hubConnection.InvokeAsync("SR_Method_PostToCcMaster", "SR_Req_Order_GroupInfo_Cust", sJsonString);
 
                 return await Task.Run<MyCommon_OrderStatus>(() =>
@@ -481,6 +488,7 @@ namespace DraviTix.Util
                 String sJsonString = new MyJson("PIPE_ORDER_MENU", "ORDER_REQ_TOCANCEL_CUST", this.sLoginId, SArr, null, null, null).ToString();
 
                 m_sJsonResult = string.Empty;
+                m_autoEvent.Reset();
                 await m_hubConnection.InvokeAsync("SR_Method_PostToCcMaster", "SR_Req_Order_ToCancel_Cust", sJsonString);
 
                 return await Task.Run<bool>(() =>
@@ -522,6 +530,7 @@ namespace DraviTix.Util
                 String sJsonString = new MyJson("PIPE_ORDER_FORM", "ORDER_REQ_CHANGEFEE_CUST", this.sLoginId, SArr, null, null, objArr).ToString();
 
                 m_sJsonResult = string.Empty;
+                m_autoEvent.Reset();
                 await m_hubConnection.InvokeAsync("SR_Method_PostToCcMaster", "SR_Req_Order_ChangeFee_Cust", sJsonString);
 
                 return await Task.Run<bool>(() =>
@@ -560,6 +569,7 @@ namespace DraviTix.Util
                                   new[] { io.m_dSeqNo.ToString() }, null, null, objArr).ToString();
 
                 m_sJsonResult = string.Empty;
+                m_autoEvent.Reset();
                 await m_hubConnection.InvokeAsync("SR_Method_PostToCcMaster", "SR_Req_Order_ToUpdate_Cust", sJsonString);
 
                 return await Task.Run<bool>(() =>
@@ -592,6 +602,7 @@ namespace DraviTix.Util
                 String sJsonString = new MyJson("PIPE_RUNSTATUS", "RUNSTATUS_REQ_INFO_CUST", this.sLoginId, SArr, null, null, null).ToString();
 
                 m_sJsonResult = string.Empty;
+                m_autoEvent.Reset();
                 await m_hubConnection.InvokeAsync("SR_Method_PostToCcMaster", "SR_Req_RunStatus_Info_Cust", sJsonString);
 
                 return await Task.Run<MyJson>(() =>
@@ -626,6 +637,7 @@ namespace DraviTix.Util
                 String sJsonString = new MyJson("PIPE_MULTIRUN", "MULTIRUN_REQ_ALLOCINFO_CUST", this.sLoginId, SArr, null, null, null).ToString();
 
                 m_sJsonAllocResult = string.Empty;
+                m_autoAllocEvent.Reset();
                 await m_hubConnection.InvokeAsync("SR_Method_PostToCcMaster", "SR_Req_AllocStatus_Info_Cust", sJsonString);
 
                 return await Task.Run<MyCommon_AllocStatus>(() =>
