@@ -270,6 +270,7 @@ namespace DraviTix.ViewModel
                             Device.BeginInvokeOnMainThread(() => {
                                 IsMileageEnabled = tmpIsEnabled;
                                 IsMileageVisible = tmpIsVisible;
+                                Mileage = mileage;
                             });
                         }
                         else
@@ -279,6 +280,7 @@ namespace DraviTix.ViewModel
                             Device.BeginInvokeOnMainThread(() => {
                                 IsMileageEnabled = true;
                                 IsMileageVisible = true;
+                                Mileage = mileage;
                             });
                         }
                     }
@@ -288,6 +290,7 @@ namespace DraviTix.ViewModel
                     Device.BeginInvokeOnMainThread(() => {
                         IsMileageEnabled = true;
                         IsMileageVisible = true;
+                        Mileage = mileage;
                     });
                 }
             });
