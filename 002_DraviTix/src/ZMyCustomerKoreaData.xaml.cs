@@ -57,9 +57,9 @@ namespace DraviTix
                 return;
             }
 
-            // m_SourceList is still null until the first load completes, and typing earlier throws
-            // here.
-            if (m_SourceList.Any())
+            // m_SourceList is still null until the first load completes, so it is checked before
+            // use.
+            if (m_SourceList != null && m_SourceList.Any())
             {
                 m_SearchedList = m_SourceList.SearchHan(e.NewTextValue).ToObservableCollection();
                 clvKoreaCustList.ItemsSource = m_SearchedList;
@@ -95,7 +95,7 @@ namespace DraviTix
             {
                 // Captured before the loop because SelectedItems shrinks on every successful copy.
                 // The summary toast compares this count with what is left selected, e.g. 5
-                // selected and 2 left gives "3건 실패", which is really the number copied.
+                // selected and 2 left gives "2건 실패".
                 var totalCount = clvKoreaCustList.SelectedItems.Count;
                 for (int i = 0; i < clvKoreaCustList.SelectedItems.Count; ++i)
                 {
@@ -227,7 +227,7 @@ namespace DraviTix
                 }
                 else
                 {
-                    Toast($"거래처 복사가 {totalCount - clvKoreaCustList.SelectedItems.Count}건 실패하였습니다.", EToastDuration.SHORT);
+                    Toast($"거래처 복사가 {clvKoreaCustList.SelectedItems.Count}건 실패하였습니다.", EToastDuration.SHORT);
                 }
 
                 if (m_SaveStartDestFailed.Any())
