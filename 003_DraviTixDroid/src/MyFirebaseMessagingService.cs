@@ -16,7 +16,6 @@ namespace DraviTix.Droid
     public class MyFirebaseMessagingService : FirebaseMessagingService
     {
         const string TAG = "MyFirebaseMsgService";
-        const int pendingIntentId = 10;
 
         // A counter local to each service instance that gives notifications without an insert key
         // their own ids. It restarts at zero for a new instance.
@@ -107,9 +106,9 @@ namespace DraviTix.Droid
             // The order groups travel to MainActivity as a string array extra, which may be null.
             intent.PutExtra("data", orderGroup);
 
-            // Every notification shares the same request code, so UpdateCurrent makes earlier
-            // notifications open with the latest extras.
-            var pendingIntent = PendingIntent.GetActivity(Android.App.Application.Context, pendingIntentId, intent, PendingIntentFlags.Immutable | PendingIntentFlags.UpdateCurrent);
+            // Each notification uses its own id as the request code, so UpdateCurrent only
+            // refreshes the extras of a notification shown again with the same id.
+            var pendingIntent = PendingIntent.GetActivity(Android.App.Application.Context, id, intent, PendingIntentFlags.Immutable | PendingIntentFlags.UpdateCurrent);
             // MainActivity.CHANNEL_ID has to name a channel that already exists, or the
             // notification may not show on newer Android versions.
             var notificationBuilder = new NotificationCompat.Builder(Android.App.Application.Context, MainActivity.CHANNEL_ID)
