@@ -683,6 +683,7 @@ namespace DraviTix
                 // The old rider pin is removed before the new one is added, so only one rider pin
                 // is shown; on the first call nothing is found and null is passed to Remove.
                 myMap.Pins.Remove(myMap.Pins.Where(p => p.Label.Equals("기사님")).FirstOrDefault());
+                riderStream.Position = 0;
                 myMap.Pins.Add(new Pin
                 {
                     Label = "기사님",

@@ -276,6 +276,7 @@ namespace DraviTix
                 Position destPosition = new Position(OrderInfo.도착지LAT / 360000, OrderInfo.도착지LON / 360000);
                 myMap.Pins.Remove(myMap.Pins.Where(p => p.Label == "출발지").FirstOrDefault());
                 myMap.Pins.Remove(myMap.Pins.Where(p => p.Label == "도착지").FirstOrDefault());
+                startStream.Position = destStream.Position = 0;
                 myMap.Pins.Add(new Pin { Label = "출발지", Position = startPosition, Icon = BitmapDescriptorFactory.FromStream(startStream, null) });
                 myMap.Pins.Add(new Pin { Label = "도착지", Position = destPosition, Icon = BitmapDescriptorFactory.FromStream(destStream, null) });
 
