@@ -2,7 +2,7 @@ using Xunit;
 
 namespace DraviTix.Tests
 {
-    /// <summary>The dashboard (issue 11): today's delivery followed through the call centre's pushes, the mileage and the tiles.</summary>
+    /// <summary>The dashboard: today's delivery followed through the call centre's pushes, the mileage and the tiles.</summary>
     public class DashBoardTests
     {
         [Fact]

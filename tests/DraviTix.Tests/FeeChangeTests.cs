@@ -6,7 +6,7 @@ using Xunit;
 
 namespace DraviTix.Tests
 {
-    /// <summary>Issue 15: re-pricing a running order, the dispatch-delay interval and the split payment on OrderTrack.</summary>
+    /// <summary>Re-pricing a running order, the dispatch-delay interval and the split payment on OrderTrack.</summary>
     public class FeeChangeTests
     {
         /// <summary>The stored order as GetOrderInfoBySeqNo answers it.</summary>

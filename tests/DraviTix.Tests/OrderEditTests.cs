@@ -4,7 +4,7 @@ using Xunit;
 
 namespace DraviTix.Tests
 {
-    /// <summary>Issue 16: editing an order from OrderTrack.</summary>
+    /// <summary>Editing an order from OrderTrack.</summary>
     public class OrderEditTests
     {
         [Fact]

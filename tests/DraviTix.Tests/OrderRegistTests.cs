@@ -43,7 +43,7 @@ namespace DraviTix.Tests
             return (JObject)JObject.Parse(AppRun.Call(HttpMethod.Get, $"/Synetec/Order/RcptState/GetOrderInfoBySeqNo?dSeqNo={seq}&nOrderTgbn=1"))["dtResult"][0];
         }
 
-        /// <summary>Issue 12: start from the Kakao keyword search, destination from the map, swap, receiver, quoted fee.</summary>
+        /// <summary>Start from the Kakao keyword search, destination from the map, swap, receiver, quoted fee.</summary>
         [Fact]
         public void Places_SearchMapSwapAndReceiver_QuoteTheFee()
         {
@@ -83,7 +83,7 @@ namespace DraviTix.Tests
         }
 
         /// <summary>
-        /// Issue 13: a motorbike order paid at the start goes to OrderTrack; a card is refused by the billing stand-in;
+        /// A motorbike order paid at the start goes to OrderTrack; a card is refused by the billing stand-in;
         /// a Damas round-trip reservation paid at the destination to the same places offers 추가접수 and goes to OrderUsed.
         /// </summary>
         [Fact]

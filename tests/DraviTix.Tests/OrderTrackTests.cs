@@ -10,7 +10,7 @@ using Xunit;
 
 namespace DraviTix.Tests
 {
-    /// <summary>Following an order live (issue 14): status pushes, the rider contact, the detail sheet and the cancel.</summary>
+    /// <summary>Following an order live: status pushes, the rider contact, the detail sheet and the cancel.</summary>
     public class OrderTrackTests
     {
         /// <summary>
