@@ -55,7 +55,7 @@ namespace DraviTix
                 
 
         /// <summary>
-        /// The status worker: the dispatcher ChangeStatusUI(EOrderStatus) in OrderTrack.4 runs it
+        /// The status worker: the dispatcher ChangeStatusUI(EOrderStatus) in OrderTrack.StatusUI runs it
         /// after the previous update has finished.
         /// </summary>
         private void ChangeStatusUI(EOrderStatus status, bool _)
