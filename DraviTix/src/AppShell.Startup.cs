@@ -55,8 +55,8 @@ namespace DraviTix
             }
 
             // 팝업창 표시
-            var laodingIndi = new PopupIndicator();
-            laodingIndi.Show();
+            var loadingIndi = new PopupIndicator();
+            loadingIndi.Show();
 
             // Read Firebase 완료될때까지 대기
             await App.IsRemoteConfigFetched.Task;
@@ -65,7 +65,7 @@ namespace DraviTix
             // to a string comparison. A null MinimumBuild disables the gate.
             if (null != App.ConfigManager.MyVersion.MinimumBuild && AppSetting.CompareBuild(AppInfo.BuildString, App.ConfigManager.MyVersion.MinimumBuild) < 0)
             {
-                await laodingIndi.Close();
+                await loadingIndi.Close();
                 Application.Current.MainPage = new UpdatePage();
                 return;
             }
@@ -110,7 +110,7 @@ namespace DraviTix
                         {
                             await ForceLogout();
 
-                            await laodingIndi.Close();
+                            await loadingIndi.Close();
                             return;
                         }
                         else
@@ -118,7 +118,7 @@ namespace DraviTix
                             // 고객정보조회에 실패하였습니다. 재시도 or 앱종료
                             if (!await DisplayAlert("고객정보 조회실패", "서버에서 고객정보를 불러오기가 실패하였습니다.", "재시도", "앱종료"))
                             {
-                                await laodingIndi.Close();
+                                await loadingIndi.Close();
                                 DependencyService.Get<IExitService>().ExitApp();
                                 return;
                             }
@@ -129,7 +129,7 @@ namespace DraviTix
                     {
                         await ForceLogout();
 
-                        await laodingIndi.Close();
+                        await loadingIndi.Close();
                         return;
                     }
                 }
@@ -151,7 +151,7 @@ namespace DraviTix
                         {
                             await ForceLogout();
 
-                            await laodingIndi.Close();
+                            await loadingIndi.Close();
                             return;
                         }
                     }
@@ -165,7 +165,7 @@ namespace DraviTix
                         {
                             await ForceLogout();
 
-                            await laodingIndi.Close();
+                            await loadingIndi.Close();
                             return;
                         }
                         else
@@ -194,7 +194,7 @@ namespace DraviTix
                 await VM.LoadCardList();
             }
 
-            laodingIndi.Close();
+            loadingIndi.Close();
             App.IsBasicInfoCompleted.TrySetResult(true);
 
             if (null != App.ConfigManager.MyVersion.StoreBuild && AppSetting.CompareBuild(AppInfo.BuildString, App.ConfigManager.MyVersion.StoreBuild) < 0)
