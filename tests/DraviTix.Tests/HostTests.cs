@@ -17,7 +17,8 @@ namespace DraviTix.Tests
             using var run = AppRun.StartShell("01055550231", code);
             if (run == null)
                 return;
-            run.Expect("역삼동 → 대치동");
+            // Either order may be the newer one: the stand-in keeps order times to the second.
+            run.Expect("현재 배차중");
             Assert.False(string.IsNullOrEmpty(Xamarin.Essentials.Preferences.Get("fcm_token", null)));
             run.Device.WaitIdle();
             double mileage = AppShell.Instance.VM.Mileage;
