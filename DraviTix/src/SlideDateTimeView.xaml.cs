@@ -43,7 +43,7 @@ namespace DraviTix
             // Layout is 4 padding + 30 days starting today + 4 padding = 38 entries.
             dates = new DateTime[38];
             // AM/PM designators are taken from the current culture so they match the "tt" strings
-            // compared in ApplyButton_Clicked.
+            // of the picked time; ApplyButton_Clicked compares the pick with them.
             ampm = new string[] { DateTime.Now.Date.ToString("tt"),
                                   DateTime.Now.Date.AddHours(12).ToString("tt") };
             hours = new int[20];
@@ -240,12 +240,12 @@ namespace DraviTix
 
                 // Converts the 12-hour pick back to 24-hour: 12 AM becomes 0, 1–11 PM add 12, 12
                 // PM stays 12.
-                if (ap == DateTime.Now.Date.ToString("tt"))
+                if (ap == ampm[0])
                 {
                     if (hour == 12)
                         hour = 0;
                 }
-                else if (ap == DateTime.Now.Date.AddHours(12).ToString("tt"))
+                else if (ap == ampm[1])
                 {
                     if (hour != 12)
                         hour += 12;
