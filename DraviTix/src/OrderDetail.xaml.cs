@@ -105,6 +105,9 @@ namespace DraviTix
         }
         private async void OrderDetailPage_Appearing(object sender, EventArgs e)
         {
+            // A card order's receipt is the Iamport payment made under the order number.
+            if (OrderInfo.요금구분 == "6" && receiptUrl == null)
+                receiptUrl = await App.RestService.GetCardReceiptUrl(OrderInfo.오더번호.ToString());
         }
         private async void ShowSign_Tapped(object sender, EventArgs e)
         {

@@ -128,7 +128,14 @@ namespace DraviTix
                     }
                 }
                 catch (TaskCanceledException) { }
-                catch (Exception e) { }
+                catch (Exception e)
+                {
+                    // A failed round (a reply that does not parse, say) starts the polling again
+                    // after the usual interval, unless it has been stopped meanwhile.
+                    await Task.Delay(INTERVAL_ALLOCATION_STATUS);
+                    if (cts_Alloc?.IsCancellationRequested == false)
+                        GetAllocStatus();
+                }
             });
         }
 

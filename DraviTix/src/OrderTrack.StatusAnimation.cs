@@ -234,9 +234,19 @@ namespace DraviTix
                         Common.SnackBar("배차가 지연되고 있어요..요금 조정으로 배차확률을 좀 더 높일 수 있습니다.", 5000);
                         SetAnimationFinding();
                         // RunDelay shows its warning for ten seconds and then falls back to
-                        // Finding; this await is not tied to cts_Status, so the switch still
-                        // happens after a later status has been applied.
-                        await Task.Delay(10000);
+                        // Finding, unless a later status has cancelled cts_Status meanwhile.
+                        try
+                        {
+                            await Task.Delay(10000, cts_Status.Token);
+                        }
+                        catch (TaskCanceledException)
+                        {
+                            return;
+                        }
+                        finally
+                        {
+                            tcs_Status?.TrySetResult(true);
+                        }
                         ChangeStatusUI(EOrderStatus.Finding);
                         return;
 

@@ -21,12 +21,12 @@ namespace DraviTix {
                 // 스레드에 의한 Status 변경 Wait 하기
                 await tcs_Status.Task;
             }
-            // None, Finding and RunDelay get no new token source or completion source (their worker
-            // runs no status loop to complete it), so a later call will still find the previous pair here.
+            // None and Finding get no new token source or completion source (their worker runs no
+            // status loop to complete it), so a later call will still find the previous pair here.
+            // RunDelay gets its own pair, so a later status cancels its fall-back to Finding.
             switch (status) {
                 case EOrderStatus.None:
-                case EOrderStatus.Finding:
-                case EOrderStatus.RunDelay: break;
+                case EOrderStatus.Finding: break;
                 default: {
                     cts_Status = new CancellationTokenSource();
                     tcs_Status = new TaskCompletionSource<bool> ();

@@ -85,9 +85,8 @@ namespace DraviTix
 			{
 				indicator.IsVisible = true;
 
-				// The file name follows the current culture's short date; only dashes are removed,
-				// so a culture using slashes or dots keeps them in the name.
-				var filename = $"퀵프리즈_{pkFromDate.Date.ToShortDateString().Replace("-", "")}_{pkToDate.Date.ToShortDateString().Replace("-", "")}.xlsx";
+				// The dates are written as yyyyMMdd whatever the culture, so no separator reaches the name.
+				var filename = $"퀵프리즈_{pkFromDate.Date:yyyyMMdd}_{pkToDate.Date:yyyyMMdd}.xlsx";
 				// Writing to the cache directory keeps the file out of app data the user manages;
 				// FileMode.Create overwrites an earlier export with the same date range.
 				var filepath = System.IO.Path.Combine(FileSystem.CacheDirectory, filename);

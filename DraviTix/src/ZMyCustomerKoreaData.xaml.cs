@@ -82,7 +82,7 @@ namespace DraviTix
         async void MigrationButton_Clicked(object sender, EventArgs e)
         {
             // Guards against a second tap while awaits are pending. isRunning and the indicator
-            // are reset after the catch so they clear even when an exception is swallowed.
+            // are reset after the catch so they clear even when an exception is caught.
             if (isRunning)
             {
                 Toast("요청하신 작업이 진행중입니다.", EToastDuration.SHORT);
@@ -246,6 +246,10 @@ namespace DraviTix
             }
             catch (Exception ex)
             {
+                // The batch stops here; what is still selected was not copied. The failure lists
+                // stay in place and go out with the next run's report.
+                Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                Toast($"거래처 복사가 {clvKoreaCustList.SelectedItems.Count}건 실패하였습니다.", EToastDuration.SHORT);
             }
 
             isRunning = false;

@@ -67,8 +67,14 @@ namespace DraviTix.Tests
             Assert.Contains("기사님을 찾고 있습니다.", screen);
             Assert.DoesNotContain("기사님 연락", screen);
 
+            // A delay warning, then a rider within its ten seconds: the rider's state stays once the warning is over.
+            CallCenter(seq, "delay");
+            run.Expect("배차가 지연되고 있습니다. 요금을 조정하시면 배차확률이 높아집니다.");
             CallCenter(seq, "dispatch");
             run.Expect("비정상적인 위치에서 배차된 경우 체크바랍니다."); // the banner once the rider's order is read
+            screen = run.Device.Run("wait 10");
+            Assert.DoesNotContain("기사님을 찾고 있습니다.", screen);
+            Assert.Contains("기사님 연락", screen);
             run.Device.Tap("기사님 연락");
             run.Device.Run("tap 6"); // the message circle (an icon without text) of PopupContactRider
             run.Device.Type("간략한 전달내용을 입력해주세요.", "문 앞에 두세요");
@@ -175,6 +181,16 @@ namespace DraviTix.Tests
             run.Device.Tap("서명확인"); // the signature image (a Uri image source) in a popup
             run.Expect("== 팝업 (PopupAlert)");
             run.Device.Back();
+            run.Device.Tap("카드영수증");
+            run.Expect("[웹] " + AppRun.ServerUrl + "/iamport/receipts/imp_");
+
+            // The order history's detail page opens the same receipt.
+            run.Device.Back();
+            run.Device.Run("flyout");
+            run.Device.Tap("주문 관리");
+            run.Device.Tap("이용 내역");
+            run.Device.Tap("조회");
+            run.Device.Select("받는분");
             run.Device.Tap("카드영수증");
             run.Expect("[웹] " + AppRun.ServerUrl + "/iamport/receipts/imp_");
         }

@@ -70,7 +70,7 @@ namespace DraviTix.Tests
 
             run.Device.Tap("엑셀 다운로드");
             string file = Xamarin.Essentials.Share.LastRequest.File.FullPath;
-            Assert.StartsWith("퀵프리즈_", Path.GetFileName(file));
+            Assert.Matches($@"^퀵프리즈_\d{{8}}_{DateTime.Today:yyyyMMdd}\.xlsx$", Path.GetFileName(file));
             using (var book = new ClosedXML.Excel.XLWorkbook(file))
             {
                 var sheet = book.Worksheet("이용내역");
